@@ -348,8 +348,7 @@ namespace autopilot_control_panel
             this.cruisecontrol_altitude_p = "15 %";
             this.cruisecontrol_auto_enabled = true;
             this.cruisecontrol_baro_gps_altitude = baro_gps_control.GPS;
-            // Assigns a member of a different enum from the property's declared type,
-            // baro_gps_control.
+            // The speed source takes the three-way baro_gps_control_advanced.
             this.cruisecontrol_baro_gps_speed = baro_gps_control_advanced.min_baro_GPS;
             this.cruisecontrol_disable_on_altitude_lower = "50";
             this.cruisecontrol_heading_hold = true;
@@ -363,14 +362,4 @@ namespace autopilot_control_panel
             settingsObtained = true;
         }
     }
-
-    /// <summary>
-    /// Numeric values are the bytes sent to the device; do not reorder or renumber them.
-    /// </summary>
-    public enum baro_gps_control { BARO = 0, GPS = 1 }
-
-    public enum headingtype { GPS = 0, Compass = 1 };
-
-    public enum baro_gps_control_advanced { GPS = 0, baro = 1, min_baro_GPS = 2 };
-
 }

@@ -29,6 +29,14 @@ namespace autopilot_control_panel
         private void InitializeComponent()
         {
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+            this.settingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.downloadSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.uploadSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.saveSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.loadSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.resetSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.portToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.noPortsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
@@ -44,12 +52,84 @@ namespace autopilot_control_panel
             // menuStrip1
             // 
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.settingsToolStripMenuItem,
+            this.portToolStripMenuItem,
             this.helpToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
             this.menuStrip1.Size = new System.Drawing.Size(984, 24);
             this.menuStrip1.TabIndex = 0;
             this.menuStrip1.Text = "menuStrip1";
+            // 
+            // settingsToolStripMenuItem
+            // 
+            this.settingsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.downloadSettingsToolStripMenuItem,
+            this.uploadSettingsToolStripMenuItem,
+            this.saveSettingsToolStripMenuItem,
+            this.loadSettingsToolStripMenuItem,
+            this.resetSettingsToolStripMenuItem});
+            this.settingsToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.gear;
+            this.settingsToolStripMenuItem.Name = "settingsToolStripMenuItem";
+            this.settingsToolStripMenuItem.Size = new System.Drawing.Size(95, 20);
+            this.settingsToolStripMenuItem.Text = "Настройки";
+            // 
+            // downloadSettingsToolStripMenuItem
+            // 
+            this.downloadSettingsToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.disk__arrow;
+            this.downloadSettingsToolStripMenuItem.Name = "downloadSettingsToolStripMenuItem";
+            this.downloadSettingsToolStripMenuItem.Size = new System.Drawing.Size(270, 22);
+            this.downloadSettingsToolStripMenuItem.Text = "Считать настройки";
+            this.downloadSettingsToolStripMenuItem.Click += new System.EventHandler(this.downloadSettingsToolStripMenuItem_Click);
+            // 
+            // uploadSettingsToolStripMenuItem
+            // 
+            this.uploadSettingsToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.disk__pencil;
+            this.uploadSettingsToolStripMenuItem.Name = "uploadSettingsToolStripMenuItem";
+            this.uploadSettingsToolStripMenuItem.Size = new System.Drawing.Size(270, 22);
+            this.uploadSettingsToolStripMenuItem.Text = "Записать настройки";
+            this.uploadSettingsToolStripMenuItem.Click += new System.EventHandler(this.uploadSettingsToolStripMenuItem_Click);
+            // 
+            // saveSettingsToolStripMenuItem
+            // 
+            this.saveSettingsToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.disk_black;
+            this.saveSettingsToolStripMenuItem.Name = "saveSettingsToolStripMenuItem";
+            this.saveSettingsToolStripMenuItem.Size = new System.Drawing.Size(270, 22);
+            this.saveSettingsToolStripMenuItem.Text = "Сохранить в файл";
+            this.saveSettingsToolStripMenuItem.Click += new System.EventHandler(this.saveSettingsToolStripMenuItem_Click);
+            // 
+            // loadSettingsToolStripMenuItem
+            // 
+            this.loadSettingsToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.disk__plus;
+            this.loadSettingsToolStripMenuItem.Name = "loadSettingsToolStripMenuItem";
+            this.loadSettingsToolStripMenuItem.Size = new System.Drawing.Size(270, 22);
+            this.loadSettingsToolStripMenuItem.Text = "Загрузить из файла";
+            this.loadSettingsToolStripMenuItem.Click += new System.EventHandler(this.loadSettingsToolStripMenuItem_Click);
+            // 
+            // resetSettingsToolStripMenuItem
+            // 
+            this.resetSettingsToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.arrow_circle;
+            this.resetSettingsToolStripMenuItem.Name = "resetSettingsToolStripMenuItem";
+            this.resetSettingsToolStripMenuItem.Size = new System.Drawing.Size(270, 22);
+            this.resetSettingsToolStripMenuItem.Text = "Сбросить на значения по умолчанию";
+            this.resetSettingsToolStripMenuItem.Click += new System.EventHandler(this.resetSettingsToolStripMenuItem_Click);
+            // 
+            // portToolStripMenuItem
+            // 
+            this.portToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.noPortsToolStripMenuItem});
+            this.portToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.plug;
+            this.portToolStripMenuItem.Name = "portToolStripMenuItem";
+            this.portToolStripMenuItem.Size = new System.Drawing.Size(60, 20);
+            this.portToolStripMenuItem.Text = "Порт";
+            this.portToolStripMenuItem.DropDownOpening += new System.EventHandler(this.portToolStripMenuItem_DropDownOpening);
+            // 
+            // noPortsToolStripMenuItem
+            // 
+            this.noPortsToolStripMenuItem.Enabled = false;
+            this.noPortsToolStripMenuItem.Name = "noPortsToolStripMenuItem";
+            this.noPortsToolStripMenuItem.Size = new System.Drawing.Size(240, 22);
+            this.noPortsToolStripMenuItem.Text = "Нет последовательных портов";
             // 
             // helpToolStripMenuItem
             // 
@@ -83,7 +163,7 @@ namespace autopilot_control_panel
             // 
             this.toolStripStatusLabel1.Name = "toolStripStatusLabel1";
             this.toolStripStatusLabel1.Size = new System.Drawing.Size(300, 19);
-            this.toolStripStatusLabel1.Text = "Готово";
+            this.toolStripStatusLabel1.Text = "";
             // 
             // toolStripProgressBar1
             // 
@@ -98,7 +178,7 @@ namespace autopilot_control_panel
             this.treeView1.BackgroundImage = global::autopilot_control_panel.Properties.Resources.gradient_background_blue_dark;
             this.treeView1.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this.treeView1.Dock = System.Windows.Forms.DockStyle.Left;
-            this.treeView1.ForeColor = System.Drawing.Color.White;
+            this.treeView1.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(12)))), ((int)(((byte)(28)))), ((int)(((byte)(70)))));
             this.treeView1.HideSelection = false;
             this.treeView1.ItemHeight = 20;
             this.treeView1.Location = new System.Drawing.Point(0, 24);
@@ -106,6 +186,7 @@ namespace autopilot_control_panel
             this.treeView1.ShowLines = false;
             this.treeView1.Size = new System.Drawing.Size(260, 592);
             this.treeView1.TabIndex = 1;
+            this.treeView1.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeView1_AfterSelect);
             // 
             // propertyGrid1
             // 
@@ -156,6 +237,14 @@ namespace autopilot_control_panel
         #endregion
 
         private System.Windows.Forms.MenuStrip menuStrip1;
+        private System.Windows.Forms.ToolStripMenuItem settingsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem downloadSettingsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem uploadSettingsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem saveSettingsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem loadSettingsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem resetSettingsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem portToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem noPortsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem aboutToolStripMenuItem;
         private System.Windows.Forms.StatusStrip statusStrip1;

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace autopilot_control_panel
@@ -9,6 +11,18 @@ namespace autopilot_control_panel
     /// </summary>
     public partial class Form1 : Form
     {
+        /// <summary>
+        /// The one connection to the autopilot (and the ground station's port) that every page
+        /// uses.
+        /// </summary>
+        public Hid hid = new Hid();
+        private DeviceManagement MyDeviceManagement = new DeviceManagement();
+        private IntPtr deviceNotificationHandle = IntPtr.Zero;
+        /// <summary>
+        /// The settings pages, in the order of the tree, with the ids of ../shared/protocol.md.
+        /// </summary>
+        internal _base_autopilot_property_page[] settingsPages;
+
         public Form1()
         {
             string culture = Properties.Settings.Default.DefaultCulture;
@@ -17,6 +31,329 @@ namespace autopilot_control_panel
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(culture);
             System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(culture);
             InitializeComponent();
+            CreatePages();
+            FindAutopilot();
+        }
+
+        /// <summary>
+        /// Creates every page, hands it the connection and gives it a node in the tree.
+        /// </summary>
+        private void CreatePages()
+        {
+            settingsPages = new _base_autopilot_property_page[] {
+                new pp_versions("pp_versions", 20, 21, 22),
+                new pp_rcsystem("pp_rcsystem", 23, 24, 25),
+                new pp_lostppm("pp_lostppm", 26, 27, 28),
+                new pp_engagement("pp_engagement", 29, 30, 31),
+                new pp_pcontrol("pp_pcontrol", 32, 33, 34),
+                new pp_assist("pp_assist", 35, 36, 37),
+                new pp_cruisecontrol("pp_cruisecontrol", 38, 39, 40),
+                new pp_emergency("pp_emergency", 41, 42, 43),
+                new pp_horizon("pp_horizon", 44, 45, 46),
+                new pp_voltagesettings("pp_voltagesettings", 47, 48, 49),
+                new pp_alarm("pp_alarm", 50, 51, 52),
+                new pp_servofunc("pp_servofunc", 53, 54, 55),
+                new pp_logging("pp_logging", 62, 63, 64),
+                new pp_gs("pp_gs", 0, 1, 0) };
+            TreeNode settingsNode = treeView1.Nodes.Add("Настройки");
+            foreach (_base_autopilot_property_page page in settingsPages)
+            {
+                page.SetHid(hid);
+                settingsNode.Nodes.Add(new TreeNode(page.GetName()) { Tag = page });
+            }
+        }
+
+        private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            if (e.Node.Tag is _base_autopilot_property_page)
+            {
+                propertyGrid1.SelectedObject = e.Node.Tag;
+                propertyGrid1.Visible = true;
+                monitorPanel.Visible = false;
+            }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            RegisterForDeviceNotifications();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            if (deviceNotificationHandle != IntPtr.Zero)
+                DeviceManagement.UnregisterDeviceNotification(deviceNotificationHandle);
+            hid.CloseHandles();
+            base.OnFormClosed(e);
+        }
+
+        // ***** The autopilot's connection *****
+
+        /// <summary>
+        /// Asks Windows for WM_DEVICECHANGE messages about HID interfaces, so that plugging the
+        /// autopilot in or out is noticed.
+        /// </summary>
+        private void RegisterForDeviceNotifications()
+        {
+            DeviceManagement.DEV_BROADCAST_DEVICEINTERFACE devBroadcastDeviceInterface = new DeviceManagement.DEV_BROADCAST_DEVICEINTERFACE();
+            Int32 size = Marshal.SizeOf(devBroadcastDeviceInterface);
+            devBroadcastDeviceInterface.dbcc_size = size;
+            devBroadcastDeviceInterface.dbcc_devicetype = DeviceManagement.DBT_DEVTYP_DEVICEINTERFACE;
+            devBroadcastDeviceInterface.dbcc_reserved = 0;
+            devBroadcastDeviceInterface.dbcc_classguid = hid.hidGuid;
+            IntPtr devBroadcastDeviceInterfaceBuffer = Marshal.AllocHGlobal(size);
+            Marshal.StructureToPtr(devBroadcastDeviceInterface, devBroadcastDeviceInterfaceBuffer, true);
+            deviceNotificationHandle = DeviceManagement.RegisterDeviceNotification(Handle, devBroadcastDeviceInterfaceBuffer, DeviceManagement.DEVICE_NOTIFY_WINDOW_HANDLE);
+            Marshal.FreeHGlobal(devBroadcastDeviceInterfaceBuffer);
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == DeviceManagement.WM_DEVICECHANGE)
+            {
+                if (m.WParam.ToInt32() == DeviceManagement.DBT_DEVICEARRIVAL && !hid.myDeviceDetected)
+                    FindAutopilot();
+                else if (m.WParam.ToInt32() == DeviceManagement.DBT_DEVICEREMOVECOMPLETE && hid.myDeviceDetected
+                    && MyDeviceManagement.DeviceNameMatch(m, hid.myDevicePathName))
+                {
+                    hid.CloseHandles();
+                    UpdateConnectionStatus();
+                }
+            }
+            base.WndProc(ref m);
+        }
+
+        private void FindAutopilot()
+        {
+            hid.FindTheHid();
+            UpdateConnectionStatus();
+        }
+
+        /// <summary>
+        /// Called before every exchange: looks for the autopilot again while it is not found.
+        /// </summary>
+        private Boolean EnsureAutopilot()
+        {
+            if (!hid.myDeviceDetected)
+                FindAutopilot();
+            return hid.myDeviceDetected;
+        }
+
+        /// <summary>
+        /// The status label shows the pages' progress during an exchange and the connection
+        /// otherwise.
+        /// </summary>
+        private void UpdateConnectionStatus()
+        {
+            toolStripStatusLabel1.Visible = true;
+            toolStripProgressBar1.Visible = false;
+            if (hid.myDeviceDetected)
+            {
+                toolStripStatusLabel1.Text = "Автопилот подключён";
+                toolStripStatusLabel1.Image = Properties.Resources.plug;
+            }
+            else
+            {
+                toolStripStatusLabel1.Text = "Автопилот не подключён";
+                toolStripStatusLabel1.Image = Properties.Resources.plug__exclamation;
+            }
+        }
+
+        // ***** The ground station's serial port *****
+
+        /// <summary>
+        /// Lists the serial ports by their friendly names, e.g. "USB Serial Device (COM5)".
+        /// </summary>
+        private void portToolStripMenuItem_DropDownOpening(object sender, EventArgs e)
+        {
+            portToolStripMenuItem.DropDownItems.Clear();
+            foreach (Guid guid in DeviceManagement.GetClassGUIDs("Ports"))
+            {
+                foreach (string friendlyName in DeviceManagement.GetFriendlyNames(guid))
+                {
+                    ToolStripMenuItem item = new ToolStripMenuItem(friendlyName, Properties.Resources.gear, new EventHandler(selectPort_Click));
+                    item.Checked = PortNameOf(friendlyName) == hid.SerialPort.PortName;
+                    portToolStripMenuItem.DropDownItems.Add(item);
+                }
+            }
+            if (portToolStripMenuItem.DropDownItems.Count == 0)
+                portToolStripMenuItem.DropDownItems.Add(noPortsToolStripMenuItem);
+        }
+
+        /// <summary>
+        /// The port name is the text inside the friendly name's last parentheses.
+        /// </summary>
+        internal static string PortNameOf(string friendlyName)
+        {
+            int open = friendlyName.LastIndexOf('(');
+            int close = friendlyName.LastIndexOf(')');
+            if (open < 0 || close < open)
+                return friendlyName;
+            return friendlyName.Substring(open + 1, close - open - 1);
+        }
+
+        private void selectPort_Click(object sender, EventArgs e)
+        {
+            if (hid.SerialPort.IsOpen)
+                hid.SerialPort.Close();
+            hid.SerialPort.PortName = PortNameOf(((ToolStripMenuItem)sender).Text);
+        }
+
+        // ***** Settings: download, upload, save, load, reset *****
+
+        /// <summary>
+        /// Reads every page from its board (pp_gs from the ground station's port); returns the
+        /// names of the pages that failed, one per line.
+        /// </summary>
+        internal string DownloadSettings()
+        {
+            string failed = "";
+            EnsureAutopilot();
+            foreach (_base_autopilot_property_page page in settingsPages)
+            {
+                if (!page.DownloadSettingsThroughUSB(hid, toolStripStatusLabel1, toolStripProgressBar1, statusStrip1))
+                    failed += "\r\n - " + page.GetName();
+            }
+            UpdateConnectionStatus();
+            propertyGrid1.Refresh();
+            return failed;
+        }
+
+        /// <summary>
+        /// Writes the pages that hold valid settings, each read back by the page; returns the
+        /// names of the pages that failed.
+        /// </summary>
+        internal string UploadSettings()
+        {
+            string failed = "";
+            EnsureAutopilot();
+            foreach (_base_autopilot_property_page page in settingsPages)
+            {
+                if (page.settingsValid && !page.UploadSettingsThroughUSB(hid, toolStripStatusLabel1, toolStripProgressBar1, statusStrip1))
+                    failed += "\r\n - " + page.GetName();
+            }
+            UpdateConnectionStatus();
+            propertyGrid1.Refresh();
+            return failed;
+        }
+
+        /// <summary>
+        /// The valid pages' settings, one group after another, make the settings file.
+        /// </summary>
+        internal void SaveSettings(string filename)
+        {
+            string text = "";
+            foreach (_base_autopilot_property_page page in settingsPages)
+            {
+                if (page.settingsValid)
+                    text += page.GenerateSettingsString();
+            }
+            File.WriteAllText(filename, text);
+        }
+
+        /// <summary>
+        /// Every page takes its group from the file; returns each page's result, one per line.
+        /// allLoaded tells that some page loaded and none found the file damaged or incomplete.
+        /// </summary>
+        internal string LoadSettings(string filename, out bool allLoaded)
+        {
+            string results = "";
+            bool loadedAny = false, failedAny = false;
+            foreach (_base_autopilot_property_page page in settingsPages)
+            {
+                string result = page.LoadSettingsFromFile(filename);
+                loadedAny |= result == _settings_pages._base_autopilot_property_page_strings.Successful;
+                failedAny |= result == _settings_pages._base_autopilot_property_page_strings.IncorrectOrDamagedData
+                    || result.StartsWith(_settings_pages._base_autopilot_property_page_strings.NumOfParametersNotLoaded);
+                results += "\r\n - " + page.GetName() + ": " + result;
+            }
+            allLoaded = loadedAny && !failedAny;
+            propertyGrid1.Refresh();
+            return results;
+        }
+
+        internal void ResetSettings()
+        {
+            foreach (_base_autopilot_property_page page in settingsPages)
+                page.UseDefaults();
+            propertyGrid1.Refresh();
+        }
+
+        /// <summary>
+        /// The names of the pages whose settings are valid (or not), one per line.
+        /// </summary>
+        private string PageNames(bool valid)
+        {
+            string names = "";
+            foreach (_base_autopilot_property_page page in settingsPages)
+            {
+                if (page.settingsValid == valid)
+                    names += "\r\n - " + page.GetName();
+            }
+            return names;
+        }
+
+        private void downloadSettingsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string failed = DownloadSettings();
+            string submessage = failed == "" ? "" : settings_save_load_reset_strings.ErrorReadingTheSettings + failed + "\r\n\r\n";
+            MessageBox.Show(this, settings_save_load_reset_strings.MBDownloadSettingsFromAutopilotResult.Replace("%submessage%", submessage),
+                settings_save_load_reset_strings.MBDownloadingSettingsFromAutopilotTitle, MessageBoxButtons.OK, failed == "" ? MessageBoxIcon.Information : MessageBoxIcon.Warning);
+        }
+
+        private void uploadSettingsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            UploadSettingsAfterConfirmation();
+        }
+
+        private void UploadSettingsAfterConfirmation()
+        {
+            string text = settings_save_load_reset_strings.MBSettingsToBeUploaded + PageNames(true);
+            if (PageNames(false) != "")
+                text += "\r\n\r\n" + settings_save_load_reset_strings.MBSettingsNotToBeUploaded + PageNames(false);
+            if (MessageBox.Show(this, text, settings_save_load_reset_strings.Uploading, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
+                return;
+            string failed = UploadSettings();
+            string submessage = failed == "" ? "" : settings_save_load_reset_strings.ErrorUploadingSettings + failed;
+            MessageBox.Show(this, settings_save_load_reset_strings.MBUploadSettingsToAutopilotResult.Replace("%submessage%", submessage).Trim(),
+                settings_save_load_reset_strings.PFUploadingTitle, MessageBoxButtons.OK, failed == "" ? MessageBoxIcon.Information : MessageBoxIcon.Warning);
+        }
+
+        private void saveSettingsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string text = settings_save_load_reset_strings.MBSettingsNotToBeSaved
+                .Replace("%header%", settings_save_load_reset_strings.MBSettingsToBeSaved + PageNames(true) + "\r\n")
+                .Replace("%EndOfItem%", PageNames(false));
+            if (MessageBox.Show(this, text, settings_save_load_reset_strings.MBSavingSettingsTitle, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
+                return;
+            SaveFileDialog saveDialog = new SaveFileDialog();
+            saveDialog.Title = settings_save_load_reset_strings.SaveSettingsToFile;
+            saveDialog.Filter = settings_save_load_reset_strings.SettingsFileFilter;
+            saveDialog.DefaultExt = "txt";
+            if (saveDialog.ShowDialog(this) == DialogResult.OK)
+                SaveSettings(saveDialog.FileName);
+        }
+
+        private void loadSettingsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog openDialog = new OpenFileDialog();
+            openDialog.Title = settings_save_load_reset_strings.OpenSettingsFile;
+            openDialog.Filter = settings_save_load_reset_strings.SettingsFileFilter;
+            if (openDialog.ShowDialog(this) != DialogResult.OK)
+                return;
+            bool loaded;
+            string results = LoadSettings(openDialog.FileName, out loaded);
+            MessageBox.Show(this, ((loaded ? settings_save_load_reset_strings.MBLoadingResultsText + "\r\n" : "") + results).Trim(), settings_save_load_reset_strings.MBLoadingSettingTitle,
+                MessageBoxButtons.OK, loaded ? MessageBoxIcon.Information : MessageBoxIcon.Warning);
+        }
+
+        private void resetSettingsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (MessageBox.Show(this, settings_save_load_reset_strings.MBResetSettingsText, resetSettingsToolStripMenuItem.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                return;
+            ResetSettings();
+            if (MessageBox.Show(this, settings_save_load_reset_strings.MBUploadDefaultSettingsText, resetSettingsToolStripMenuItem.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                UploadSettingsAfterConfirmation();
         }
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)

@@ -46,6 +46,7 @@ namespace autopilot_control_panel
                     uiform._mc = Int32.Parse(newValue);
                     uiform.UpdateControls();
                     uiform._wfes = editorService;
+                    uiform.Visible = true;
                     editorService.DropDownControl(uiform);
                     // Converted back to milliseconds with three decimals, e.g. 1500 becomes
                     // "1.500".

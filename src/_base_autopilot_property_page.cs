@@ -287,7 +287,9 @@ namespace autopilot_control_panel
                                     values[1] = System.Text.RegularExpressions.Regex.Replace(values[1], "[\\n\\r ]", "");
                                     for (int k = 0; k < properties.Length; k++)
                                     {
-                                        if (properties[k].Name == values[0])
+                                        // Read-only properties, such as counters the page
+                                        // computes, are written to the file but not loaded.
+                                        if (properties[k].Name == values[0] && properties[k].CanWrite)
                                         {
                                             if (properties[k].PropertyType == typeof(string))
                                             {
@@ -367,19 +369,21 @@ namespace autopilot_control_panel
             catch (Exception)
             {
             }
-            // properties.Length - 1 leaves out settingsValid, which the file never sets. A value
-            // of zero returns the literal "nothing" rather than a localized string.
-            if (ParamLoaded >= properties.Length - 1)
+            // Only the writable properties can be loaded; settingsValid and the other read-only
+            // ones are left out. A value of zero returns the literal "nothing" rather than a
+            // localized string.
+            int writable = Array.FindAll(properties, p => p.CanWrite).Length;
+            if (ParamLoaded == 0)
+                return "nothing";
+            else if (ParamLoaded >= writable)
             {
                 settingsObtained = true;
                 return StrResult;
             }
-            else if (ParamLoaded == 0)
-                return "nothing";
             else
             {
                 settingsObtained = true;
-                StrResult = autopilot_control_panel._settings_pages._base_autopilot_property_page_strings.NumOfParametersNotLoaded + " :" + (properties.Length - ParamLoaded - 1).ToString();
+                StrResult = autopilot_control_panel._settings_pages._base_autopilot_property_page_strings.NumOfParametersNotLoaded + " :" + (writable - ParamLoaded).ToString();
                 return StrResult;
             }
         }

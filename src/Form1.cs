@@ -53,6 +53,8 @@ namespace autopilot_control_panel
                 new pp_voltagesettings("pp_voltagesettings", 47, 48, 49),
                 new pp_alarm("pp_alarm", 50, 51, 52),
                 new pp_servofunc("pp_servofunc", 53, 54, 55),
+                new pp_mixers("pp_mixers", 56, 57, 58),
+                new pp_waypoints("pp_waypoints", 59, 60, 61),
                 new pp_logging("pp_logging", 62, 63, 64),
                 new pp_gs("pp_gs", 0, 1, 0) };
             TreeNode settingsNode = treeView1.Nodes.Add("Настройки");

@@ -31,6 +31,7 @@ namespace autopilot_control_panel
             uiform.waypoints_struct.waypoints = waypoints;
             uiform.waypoints_struct.num_waypoints = waypoints.Length;
             uiform._wfes = editorService;
+            uiform.Visible = true;
             editorService.DropDownControl(uiform);
 
             wp.waypoints = uiform.waypoints_struct.waypoints;

@@ -37,12 +37,33 @@ namespace autopilot_control_panel.Tests
             Page<pp_horizon>().horizon_pitch_range = "45";
             Page<pp_cruisecontrol>().cruisecontrol_min_throttle = "40";
             Page<pp_gs>().tracking_off_distance = "35";
+            Page<pp_mixers>().ch1 = Mix(50, -50, 0, 0, 0, 0);
+            Page<pp_waypoints>().waypoints = Waypoints(3);
             Assert.Equal("", form.UploadSettings());
             form.ResetSettings();
             Assert.Equal("", form.DownloadSettings());
             Assert.Equal("45 " + _base_autopilot_property_page_strings.Degrees, Page<pp_horizon>().horizon_pitch_range);
             Assert.Equal("40 %", Page<pp_cruisecontrol>().cruisecontrol_min_throttle);
             Assert.Equal("35 " + _base_autopilot_property_page_strings.Meters, Page<pp_gs>().tracking_off_distance);
+            Assert.Equal("50; -50; 0; 0; 0; 0", Page<pp_mixers>().ch1.ToString());
+            Assert.Equal(Waypoints(3).ToString(), Page<pp_waypoints>().waypoints.ToString());
+        }
+
+        private static channelmix Mix(int m1, int m2, int m3, int m4, int m5, int m6)
+        {
+            return new channelmix { m1 = m1, m2 = m2, m3 = m3, m4 = m4, m5 = m5, m6 = m6 };
+        }
+
+        private static waypoints_struct_type Waypoints(int count)
+        {
+            waypoints_struct_type wp = new waypoints_struct_type { num_waypoints = count, waypoints = new waypoint_type[count] };
+            for (int i = 0; i < count; i++)
+            {
+                wp.waypoints[i].DX = 300 * (i + 1);
+                wp.waypoints[i].DY = -200 * i;
+                wp.waypoints[i].DZ = 100 + 50 * i;
+            }
+            return wp;
         }
 
         [Fact]
@@ -54,6 +75,8 @@ namespace autopilot_control_panel.Tests
             Page<pp_horizon>().horizon_pitch_outofrange_blink = true;
             Page<pp_logging>().logging_interval = loggingintervalenum.type5;
             Page<pp_gs>().sound_data_bad = gs_sound_types.type3;
+            Page<pp_mixers>().ch3 = Mix(-20, 0, 70, 0, 0, 10);
+            Page<pp_waypoints>().waypoints = Waypoints(2);
             form.SaveSettings(file);
             form.ResetSettings();
             string results = form.LoadSettings(file, out loaded);
@@ -62,6 +85,8 @@ namespace autopilot_control_panel.Tests
             Assert.True(Page<pp_horizon>().horizon_pitch_outofrange_blink);
             Assert.Equal(loggingintervalenum.type5, Page<pp_logging>().logging_interval);
             Assert.Equal(gs_sound_types.type3, Page<pp_gs>().sound_data_bad);
+            Assert.Equal("-20; 0; 70; 0; 0; 10", Page<pp_mixers>().ch3.ToString());
+            Assert.Equal(Waypoints(2).ToString(), Page<pp_waypoints>().waypoints.ToString());
         }
 
         [Fact]

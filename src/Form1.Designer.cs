@@ -45,8 +45,11 @@ namespace autopilot_control_panel
             this.treeView1 = new autopilot_control_panel.c_treeView();
             this.propertyGrid1 = new System.Windows.Forms.PropertyGrid();
             this.monitorPanel = new autopilot_control_panel.c_Panel();
+            this.startCalibrationButton = new c_button();
+            this.completeCalibrationButton = new c_button();
             this.menuStrip1.SuspendLayout();
             this.statusStrip1.SuspendLayout();
+            this.monitorPanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // menuStrip1
@@ -201,12 +204,38 @@ namespace autopilot_control_panel
             // monitorPanel
             // 
             this.monitorPanel.BackgroundImage = global::autopilot_control_panel.Properties.Resources.gradient_background_blue_dark;
+            this.monitorPanel.Controls.Add(this.completeCalibrationButton);
+            this.monitorPanel.Controls.Add(this.startCalibrationButton);
             this.monitorPanel.Dock = System.Windows.Forms.DockStyle.Fill;
             this.monitorPanel.Location = new System.Drawing.Point(260, 24);
             this.monitorPanel.Name = "monitorPanel";
             this.monitorPanel.Size = new System.Drawing.Size(724, 592);
             this.monitorPanel.TabIndex = 4;
             this.monitorPanel.Visible = false;
+            this.monitorPanel.Paint += new System.Windows.Forms.PaintEventHandler(this.monitorPanel_Paint);
+            // 
+            // startCalibrationButton
+            // 
+            this.startCalibrationButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.startCalibrationButton.ForeColor = System.Drawing.Color.White;
+            this.startCalibrationButton.Location = new System.Drawing.Point(372, 552);
+            this.startCalibrationButton.Name = "startCalibrationButton";
+            this.startCalibrationButton.Size = new System.Drawing.Size(170, 28);
+            this.startCalibrationButton.TabIndex = 0;
+            this.startCalibrationButton.Text = "Начать калибровку";
+            this.startCalibrationButton.Click += new System.EventHandler(this.startCalibrationButton_Click);
+            // 
+            // completeCalibrationButton
+            // 
+            this.completeCalibrationButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.completeCalibrationButton.Enabled = false;
+            this.completeCalibrationButton.ForeColor = System.Drawing.Color.White;
+            this.completeCalibrationButton.Location = new System.Drawing.Point(548, 552);
+            this.completeCalibrationButton.Name = "completeCalibrationButton";
+            this.completeCalibrationButton.Size = new System.Drawing.Size(170, 28);
+            this.completeCalibrationButton.TabIndex = 1;
+            this.completeCalibrationButton.Text = "Завершить калибровку";
+            this.completeCalibrationButton.Click += new System.EventHandler(this.completeCalibrationButton_Click);
             // 
             // Form1
             // 
@@ -229,6 +258,7 @@ namespace autopilot_control_panel
             this.menuStrip1.PerformLayout();
             this.statusStrip1.ResumeLayout(false);
             this.statusStrip1.PerformLayout();
+            this.monitorPanel.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -253,5 +283,7 @@ namespace autopilot_control_panel
         private c_treeView treeView1;
         private System.Windows.Forms.PropertyGrid propertyGrid1;
         private c_Panel monitorPanel;
+        private c_button startCalibrationButton;
+        private c_button completeCalibrationButton;
     }
 }

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace autopilot_control_panel
@@ -22,6 +25,20 @@ namespace autopilot_control_panel
         /// The settings pages, in the order of the tree, with the ids of ../shared/protocol.md.
         /// </summary>
         internal _base_autopilot_property_page[] settingsPages;
+        /// <summary>
+        /// The live-data pages, each with its own Scale, and those that can be calibrated.
+        /// </summary>
+        internal _base_autopilot_monitoring_page[] monitoringPages;
+        private Dictionary<_base_autopilot_monitoring_page, Scale> scales = new Dictionary<_base_autopilot_monitoring_page, Scale>();
+        private HashSet<_base_autopilot_monitoring_page> calibratedPages = new HashSet<_base_autopilot_monitoring_page>();
+        /// <summary>
+        /// The live page on the drawing panel, and the thread that reads the autopilot's reports
+        /// while it is shown.
+        /// </summary>
+        private _base_autopilot_monitoring_page shownPage;
+        private Thread monitoringThread;
+        private volatile bool monitoringStopped;
+        private Font monitoringFont = new Font(FontFamily.GenericSansSerif, 8.25f);
 
         public Form1()
         {
@@ -30,6 +47,8 @@ namespace autopilot_control_panel
             // in this language.
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(culture);
             System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(culture);
+            // The pages' and the log's worker threads draw on controls directly.
+            Control.CheckForIllegalCrossThreadCalls = false;
             InitializeComponent();
             CreatePages();
             FindAutopilot();
@@ -63,16 +82,208 @@ namespace autopilot_control_panel
                 page.SetHid(hid);
                 settingsNode.Nodes.Add(new TreeNode(page.GetName()) { Tag = page });
             }
+
+            cp_magnetic magnetic = new cp_magnetic("cp_magnetic", 120, 121);
+            cp_currentsensor currentsensor = new cp_currentsensor("cp_currentsensor", 122, 123);
+            cp_ppm_ranges ppm_ranges = new cp_ppm_ranges("cp_ppm_ranges", 125, 126);
+            cp_ppm_vectors ppm_vectors = new cp_ppm_vectors("cp_ppm_vectors", 125, 127);
+            monitoringPages = new _base_autopilot_monitoring_page[] {
+                new cp_gps("cp_gps", 172, 0),
+                magnetic,
+                new cp_tb_adc("cp_tb_adc", 122, 0),
+                currentsensor,
+                new cp_pyro("cp_pyro", 124, 0),
+                ppm_ranges,
+                ppm_vectors,
+                new cp_debug("cp_debug", 128, 0) };
+            calibratedPages.UnionWith(new _base_autopilot_monitoring_page[] { magnetic, currentsensor, ppm_ranges, ppm_vectors });
+            TreeNode monitoringNode = treeView1.Nodes.Add("Данные в реальном времени");
+            foreach (_base_autopilot_monitoring_page page in monitoringPages)
+            {
+                scales[page] = new Scale();
+                monitoringNode.Nodes.Add(new TreeNode(page.GetName()) { Tag = page });
+            }
         }
 
         private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
         {
             if (e.Node.Tag is _base_autopilot_property_page)
             {
+                StopMonitoring();
+                shownPage = null;
                 propertyGrid1.SelectedObject = e.Node.Tag;
                 propertyGrid1.Visible = true;
                 monitorPanel.Visible = false;
             }
+            else if (e.Node.Tag is _base_autopilot_monitoring_page)
+            {
+                shownPage = (_base_autopilot_monitoring_page)e.Node.Tag;
+                startCalibrationButton.Visible = completeCalibrationButton.Visible = calibratedPages.Contains(shownPage);
+                startCalibrationButton.Enabled = !shownPage.IsCalibrationActive();
+                completeCalibrationButton.Enabled = shownPage.IsCalibrationActive();
+                monitorPanel.Visible = true;
+                propertyGrid1.Visible = false;
+                StartMonitoring();
+            }
+        }
+
+        // ***** Live data *****
+
+        /// <summary>
+        /// Reads input reports while a live page is shown; exchanges stop it first.
+        /// </summary>
+        private void StartMonitoring()
+        {
+            if (monitoringThread != null || shownPage == null)
+                return;
+            monitoringStopped = false;
+            monitoringThread = new Thread(MonitoringThreadFunc);
+            monitoringThread.IsBackground = true;
+            monitoringThread.CurrentCulture = Thread.CurrentThread.CurrentCulture;
+            monitoringThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
+            monitoringThread.Start();
+        }
+
+        /// <summary>
+        /// Returns whether the reading was running, so that an exchange can start it again.
+        /// </summary>
+        private bool StopMonitoring()
+        {
+            if (monitoringThread == null)
+                return false;
+            monitoringStopped = true;
+            monitoringThread.Join();
+            monitoringThread = null;
+            return true;
+        }
+
+        private void MonitoringThreadFunc()
+        {
+            DateTime drawn = DateTime.MinValue;
+            while (!monitoringStopped)
+            {
+                if (!hid.myDeviceDetected)
+                {
+                    FindAutopilot();
+                    if (!hid.myDeviceDetected)
+                        Thread.Sleep(500);
+                }
+                else
+                    ReadAndDispatchReport();
+                if ((DateTime.Now - drawn).TotalMilliseconds >= 50)
+                {
+                    DrawMonitoringPage();
+                    drawn = DateTime.Now;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads one input report and hands it to every live page that waits for its id.
+        /// </summary>
+        internal void ReadAndDispatchReport()
+        {
+            byte[] report = new byte[65];
+            hid.ReadInputReportWithTimeout(ref report);
+            if (report[1] == 0)
+                return;
+            foreach (_base_autopilot_monitoring_page page in monitoringPages)
+            {
+                if (page.GetDataReportId() == report[1])
+                {
+                    page.SetReportData(report);
+                    page.DoMath();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws the shown page's gauges over the gradient, then its text, as the ground-station
+        /// dashboard draws its gauges: into a buffer, rendered at once.
+        /// </summary>
+        private void DrawMonitoringPage()
+        {
+            _base_autopilot_monitoring_page page = shownPage;
+            if (page == null || !monitorPanel.Visible || monitorPanel.Width <= 0 || monitorPanel.Height <= 0)
+                return;
+            try
+            {
+                using (Graphics gr = monitorPanel.CreateGraphics())
+                using (BufferedGraphics bg = BufferedGraphicsManager.Current.Allocate(gr, monitorPanel.DisplayRectangle))
+                {
+                    Scale scale = scales[page];
+                    Rectangle gauges = new Rectangle(0, 0, monitorPanel.Width, page.GetScalesCount() > 0 ? monitorPanel.Height * 2 / 5 : 0);
+                    // The panel's place on the form, against the gradient between the menu and
+                    // the status strip, as c_Panel paints it.
+                    Rectangle panelRect = new Rectangle(monitorPanel.Location, monitorPanel.Size);
+                    Rectangle backgroundRect = new Rectangle(0, 24, ClientRectangle.Width, ClientRectangle.Height - 24 - 24);
+                    scale.Assign(bg.Graphics, gauges, 30, 20);
+                    scale.PaintBackground(Properties.Resources.gradient_background_blue_dark, panelRect, backgroundRect, bg.Graphics);
+                    for (int i = 0; i < page.GetScalesCount(); i++)
+                    {
+                        page.GetScale(i, ref scale);
+                        scale.Draw();
+                    }
+                    DrawText(bg.Graphics, page.GetText(), new Rectangle(20, gauges.Bottom + 10, monitorPanel.Width - 40, monitorPanel.Height - gauges.Bottom - 60));
+                    bg.Render(gr);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The page's text, in as many columns as its lines need, each as wide as its longest line.
+        /// </summary>
+        private void DrawText(Graphics g, string text, Rectangle area)
+        {
+            string[] lines = text.Replace("\r\n", "\n").Split('\n');
+            float lineHeight = monitoringFont.GetHeight(g);
+            int perColumn = Math.Max(1, (int)(area.Height / lineHeight));
+            float x = area.Left, width = 0;
+            for (int i = 0; i < lines.Length; i++)
+            {
+                if (i > 0 && i % perColumn == 0)
+                {
+                    x += width + 20;
+                    width = 0;
+                }
+                width = Math.Max(width, g.MeasureString(lines[i], monitoringFont).Width);
+                g.DrawString(lines[i], monitoringFont, Brushes.White, x, area.Top + (i % perColumn) * lineHeight);
+            }
+        }
+
+        private void monitorPanel_Paint(object sender, PaintEventArgs e)
+        {
+            if (monitoringThread == null)
+                DrawMonitoringPage();
+        }
+
+        private void startCalibrationButton_Click(object sender, EventArgs e)
+        {
+            _base_autopilot_monitoring_page page = shownPage;
+            startCalibrationButton.Enabled = false;
+            page.StartCalibration();
+            completeCalibrationButton.Enabled = true;
+        }
+
+        private void completeCalibrationButton_Click(object sender, EventArgs e)
+        {
+            SendCalibration(shownPage);
+            completeCalibrationButton.Enabled = false;
+            startCalibrationButton.Enabled = true;
+        }
+
+        /// <summary>
+        /// Ends the page's calibration and sends its calibration report to the autopilot.
+        /// </summary>
+        internal bool SendCalibration(_base_autopilot_monitoring_page page)
+        {
+            byte[] report = new byte[65];
+            page.CompleteCalibration();
+            page.GetReportData(ref report);
+            return hid.WriteOutputReportBlocking(report);
         }
 
         protected override void OnLoad(EventArgs e)
@@ -83,6 +294,7 @@ namespace autopilot_control_panel
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            StopMonitoring();
             if (deviceNotificationHandle != IntPtr.Zero)
                 DeviceManagement.UnregisterDeviceNotification(deviceNotificationHandle);
             hid.CloseHandles();
@@ -210,6 +422,7 @@ namespace autopilot_control_panel
         internal string DownloadSettings()
         {
             string failed = "";
+            bool monitoring = StopMonitoring();
             EnsureAutopilot();
             foreach (_base_autopilot_property_page page in settingsPages)
             {
@@ -218,6 +431,8 @@ namespace autopilot_control_panel
             }
             UpdateConnectionStatus();
             propertyGrid1.Refresh();
+            if (monitoring)
+                StartMonitoring();
             return failed;
         }
 
@@ -228,6 +443,7 @@ namespace autopilot_control_panel
         internal string UploadSettings()
         {
             string failed = "";
+            bool monitoring = StopMonitoring();
             EnsureAutopilot();
             foreach (_base_autopilot_property_page page in settingsPages)
             {
@@ -236,6 +452,8 @@ namespace autopilot_control_panel
             }
             UpdateConnectionStatus();
             propertyGrid1.Refresh();
+            if (monitoring)
+                StartMonitoring();
             return failed;
         }
 

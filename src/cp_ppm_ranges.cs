@@ -267,7 +267,7 @@ namespace autopilot_control_panel
             str += "\r\n - " + cp_ppm_strings.SAltHigh + ": " + ((ap_active_reasons & 0x4) > 0 ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             str += "\r\n - " + cp_ppm_strings.SVoltage1Low + ": " + ((ap_active_reasons & 0x8) > 0 ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             str += "\r\n - " + cp_ppm_strings.SVoltage2Low + ": " + ((ap_active_reasons & 0x10) > 0 ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
-            str += "\r\n - " + cp_ppm_strings.SVoltage2Low + ": " + ((ap_active_reasons & 0x20) > 0 ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
+            str += "\r\n - " + cp_ppm_strings.SVoltage3Low + ": " + ((ap_active_reasons & 0x20) > 0 ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             str += "\r\n - " + cp_ppm_strings.SMahHigh + ": " + ((ap_active_reasons & 0x40) > 0 ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             str += "\r\n - " + cp_ppm_strings.STimeHigh + ": " + ((ap_active_reasons & 0x80) > 0 ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             str += "\r\n - " + cp_ppm_strings.SRCSignalLoss + ": " + ((ap_active_reasons & 0x100) > 0 ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);

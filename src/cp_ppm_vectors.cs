@@ -223,7 +223,7 @@ namespace autopilot_control_panel
             picon += "\r\n - " + cp_ppm_strings.SAltHigh + ": " +  ((((this.ap_active_reasons >> 2) & 0x01) > 0) ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             picon += "\r\n - " + cp_ppm_strings.SVoltage1Low + ": " + ((((this.ap_active_reasons >> 3) & 0x01) > 0) ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             picon += "\r\n - " + cp_ppm_strings.SVoltage2Low + ": " + ((((this.ap_active_reasons >> 4) & 0x01) > 0) ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
-            picon += "\r\n - " + cp_ppm_strings.SVoltage2Low + ": " + ((((this.ap_active_reasons >> 5) & 0x01) > 0) ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
+            picon += "\r\n - " + cp_ppm_strings.SVoltage3Low + ": " + ((((this.ap_active_reasons >> 5) & 0x01) > 0) ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             picon += "\r\n - " + cp_ppm_strings.SMahHigh + ": " + ((((this.ap_active_reasons >> 6) & 0x01) > 0) ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             picon += "\r\n - " + cp_ppm_strings.STimeHigh + ": " + ((((this.ap_active_reasons >> 7) & 0x01) > 0) ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);
             picon += "\r\n - " + cp_ppm_strings.SRCSignalLoss + ": " + ((((this.ap_active_reasons >> 8) & 0x01) > 0) ? _base_autopilot_property_page_strings.Yes : _base_autopilot_property_page_strings.No);

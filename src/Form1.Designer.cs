@@ -35,6 +35,10 @@ namespace autopilot_control_panel
             this.saveSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.loadSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.resetSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.logToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.downloadLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.viewLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.eraseLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.portToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.noPortsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -56,6 +60,7 @@ namespace autopilot_control_panel
             // 
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.settingsToolStripMenuItem,
+            this.logToolStripMenuItem,
             this.portToolStripMenuItem,
             this.helpToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
@@ -116,6 +121,41 @@ namespace autopilot_control_panel
             this.resetSettingsToolStripMenuItem.Size = new System.Drawing.Size(270, 22);
             this.resetSettingsToolStripMenuItem.Text = "Сбросить на значения по умолчанию";
             this.resetSettingsToolStripMenuItem.Click += new System.EventHandler(this.resetSettingsToolStripMenuItem_Click);
+            // 
+            // logToolStripMenuItem
+            // 
+            this.logToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.downloadLogToolStripMenuItem,
+            this.viewLogToolStripMenuItem,
+            this.eraseLogToolStripMenuItem});
+            this.logToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.clock;
+            this.logToolStripMenuItem.Name = "logToolStripMenuItem";
+            this.logToolStripMenuItem.Size = new System.Drawing.Size(80, 20);
+            this.logToolStripMenuItem.Text = "Журнал";
+            // 
+            // downloadLogToolStripMenuItem
+            // 
+            this.downloadLogToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.disk__arrow;
+            this.downloadLogToolStripMenuItem.Name = "downloadLogToolStripMenuItem";
+            this.downloadLogToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.downloadLogToolStripMenuItem.Text = "Скачать журнал в файл";
+            this.downloadLogToolStripMenuItem.Click += new System.EventHandler(this.downloadLogToolStripMenuItem_Click);
+            // 
+            // viewLogToolStripMenuItem
+            // 
+            this.viewLogToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.equalizer;
+            this.viewLogToolStripMenuItem.Name = "viewLogToolStripMenuItem";
+            this.viewLogToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.viewLogToolStripMenuItem.Text = "Просмотр файла журнала";
+            this.viewLogToolStripMenuItem.Click += new System.EventHandler(this.viewLogToolStripMenuItem_Click);
+            // 
+            // eraseLogToolStripMenuItem
+            // 
+            this.eraseLogToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.eraser;
+            this.eraseLogToolStripMenuItem.Name = "eraseLogToolStripMenuItem";
+            this.eraseLogToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.eraseLogToolStripMenuItem.Text = "Стереть журнал";
+            this.eraseLogToolStripMenuItem.Click += new System.EventHandler(this.eraseLogToolStripMenuItem_Click);
             // 
             // portToolStripMenuItem
             // 
@@ -273,6 +313,10 @@ namespace autopilot_control_panel
         private System.Windows.Forms.ToolStripMenuItem saveSettingsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem loadSettingsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem resetSettingsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem logToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem downloadLogToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem viewLogToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem eraseLogToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem portToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem noPortsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;

@@ -36,6 +36,10 @@ namespace autopilot_control_panel
         /// while it is shown.
         /// </summary>
         private _base_autopilot_monitoring_page shownPage;
+        /// <summary>
+        /// The log column on the drawing panel.
+        /// </summary>
+        private log_dataset shownDataset;
         private Thread monitoringThread;
         private volatile bool monitoringStopped;
         private Font monitoringFont = new Font(FontFamily.GenericSansSerif, 8.25f);
@@ -111,12 +115,24 @@ namespace autopilot_control_panel
             {
                 StopMonitoring();
                 shownPage = null;
+                shownDataset = null;
                 propertyGrid1.SelectedObject = e.Node.Tag;
                 propertyGrid1.Visible = true;
                 monitorPanel.Visible = false;
             }
+            else if (e.Node.Tag is log_dataset)
+            {
+                StopMonitoring();
+                shownPage = null;
+                shownDataset = (log_dataset)e.Node.Tag;
+                startCalibrationButton.Visible = completeCalibrationButton.Visible = false;
+                monitorPanel.Visible = true;
+                propertyGrid1.Visible = false;
+                monitorPanel.Invalidate();
+            }
             else if (e.Node.Tag is _base_autopilot_monitoring_page)
             {
+                shownDataset = null;
                 shownPage = (_base_autopilot_monitoring_page)e.Node.Tag;
                 startCalibrationButton.Visible = completeCalibrationButton.Visible = calibratedPages.Contains(shownPage);
                 startCalibrationButton.Enabled = !shownPage.IsCalibrationActive();
@@ -170,9 +186,10 @@ namespace autopilot_control_panel
                 }
                 else
                     ReadAndDispatchReport();
+                // The page is drawn on the window's own thread.
                 if ((DateTime.Now - drawn).TotalMilliseconds >= 50)
                 {
-                    DrawMonitoringPage();
+                    BeginInvoke(new MethodInvoker(DrawMonitoringPage));
                     drawn = DateTime.Now;
                 }
             }
@@ -256,8 +273,8 @@ namespace autopilot_control_panel
 
         private void monitorPanel_Paint(object sender, PaintEventArgs e)
         {
-            if (monitoringThread == null)
-                DrawMonitoringPage();
+            if (shownDataset != null)
+                DrawLogDataset(e.Graphics);
         }
 
         private void startCalibrationButton_Click(object sender, EventArgs e)
@@ -359,6 +376,11 @@ namespace autopilot_control_panel
         /// </summary>
         private void UpdateConnectionStatus()
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(UpdateConnectionStatus));
+                return;
+            }
             toolStripStatusLabel1.Visible = true;
             toolStripProgressBar1.Visible = false;
             if (hid.myDeviceDetected)
@@ -574,6 +596,107 @@ namespace autopilot_control_panel
             ResetSettings();
             if (MessageBox.Show(this, settings_save_load_reset_strings.MBUploadDefaultSettingsText, resetSettingsToolStripMenuItem.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 UploadSettingsAfterConfirmation();
+        }
+
+        // ***** Flight log *****
+
+        /// <summary>
+        /// Sends the erase command and shows the erase progress; returns the progress window,
+        /// which the log's thread closes when the autopilot reports the end.
+        /// </summary>
+        internal progress_form EraseLog()
+        {
+            byte[] command = new byte[65];
+            progress_form pf = StartLogProgress();
+            command[1] = 0x55; command[2] = 0xAA; command[3] = 0x55; command[4] = 0xAA;
+            command[5] = 0xFE;
+            hid.WriteOutputReportBlocking(command);
+            new log_class().EraseLog(ref pf, ref hid);
+            return pf;
+        }
+
+        /// <summary>
+        /// While a log thread runs, nothing else reads the autopilot: the live data stop until
+        /// its progress window closes.
+        /// </summary>
+        private progress_form StartLogProgress()
+        {
+            bool monitoring = StopMonitoring();
+            EnsureAutopilot();
+            progress_form pf = new progress_form();
+            // Closing the window ends its thread (progress_form.Dispose).
+            pf.FormClosed += (sender, e) =>
+            {
+                if (monitoring)
+                    StartMonitoring();
+            };
+            pf.Show(this);
+            return pf;
+        }
+
+        private void eraseLogToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            EraseLog();
+        }
+
+        private void downloadLogToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            progress_form pf = StartLogProgress();
+            new log_class().DownloadLog(ref pf, ref hid);
+        }
+
+        /// <summary>
+        /// The columns of a log file, parsed by log_parser; each becomes a node under the file's
+        /// node in the tree, and choosing one draws it.
+        /// </summary>
+        internal log_dataset[] OpenLogFile(string filename)
+        {
+            log_dataset[] datasets = null;
+            if (!new log_parser().parse_log_file(filename, ref datasets))
+                return null;
+            TreeNode fileNode = treeView1.Nodes.Add(Path.GetFileName(filename));
+            foreach (log_dataset dataset in datasets)
+            {
+                if (dataset.Name.Trim() == "")
+                    continue;
+                // The autopilot's state is a set of flags, drawn one lane per bit.
+                if (dataset.Name == "ap_status")
+                    dataset.SetType(log_dataset_type.bitfield_dataset);
+                fileNode.Nodes.Add(new TreeNode(dataset.Name) { Tag = dataset });
+            }
+            treeView1.SelectedNode = fileNode;
+            return datasets;
+        }
+
+        private void viewLogToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog openDialog = new OpenFileDialog();
+            openDialog.Title = viewLogToolStripMenuItem.Text;
+            openDialog.Filter = log_strings.LogFileFilter;
+            if (openDialog.ShowDialog(this) == DialogResult.OK)
+                OpenLogFile(openDialog.FileName);
+        }
+
+        /// <summary>
+        /// Draws the chosen log column over the whole drawing panel, with log_dataset's own calls.
+        /// </summary>
+        private void DrawLogDataset(Graphics gr)
+        {
+            log_dataset dataset = shownDataset;
+            if (dataset == null || monitorPanel.Width <= 0 || monitorPanel.Height <= 0)
+                return;
+            BufferedGraphics bg = BufferedGraphicsManager.Current.Allocate(gr, monitorPanel.DisplayRectangle);
+            dataset.SetDisplayRect(monitorPanel.DisplayRectangle);
+            dataset.SetTimeLineSpan(0.0f, 1.0f);
+            dataset.FindMinmaxX();
+            dataset.FindMinmaxY();
+            dataset.ProjectDataToScreen();
+            dataset.ClearGraphics(ref bg, Color.White);
+            dataset.DisplayFrame(ref bg);
+            dataset.DisplayGraph(ref bg, Color.Blue);
+            dataset.DisplayName(ref bg, Color.Blue, 0);
+            bg.Render(gr);
+            bg.Dispose();
         }
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)

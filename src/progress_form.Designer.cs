@@ -50,7 +50,7 @@ namespace autopilot_control_panel
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(autopilot_control_panel.progress_form));
 			this.progressBar1 = new System.Windows.Forms.ProgressBar();
-			this.label1 = new System.Windows.Forms.Label();
+			this.label1 = new autopilot_control_panel.progress_form.ProgressLabel();
 			this.button1 = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
@@ -112,7 +112,7 @@ namespace autopilot_control_panel
 
 		#endregion
 
-		public System.Windows.Forms.Label label1;
+		public autopilot_control_panel.progress_form.ProgressLabel label1;
 		public System.Windows.Forms.ProgressBar progressBar1;
 		public System.Windows.Forms.Button button1;
 		public System.Threading.Thread downloading_thread;

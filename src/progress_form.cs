@@ -19,6 +19,8 @@ namespace autopilot_control_panel
 		/// </summary>
 		public void UpdateProgress(int progress)
 		{
+			if (OnOwnThread(delegate { UpdateProgress(progress); }))
+				return;
 			int _progress = progress;
 			if (_progress > 1000)
 				_progress = 1000;
@@ -30,6 +32,71 @@ namespace autopilot_control_panel
 		private void button1_Click(object sender, EventArgs e)
 		{
 			this.Close();
+		}
+
+		/// <summary>
+		/// The log, firmware and OSD threads report their progress on this window. Mono's controls
+		/// must not be painted by two threads at once, so a call from another thread is handed to
+		/// the window's own thread; returns whether it was.
+		/// </summary>
+		private bool OnOwnThread(MethodInvoker call)
+		{
+			if (!InvokeRequired || !IsHandleCreated || IsDisposed)
+				return false;
+			BeginInvoke(call);
+			return true;
+		}
+
+		public new void Close()
+		{
+			if (!OnOwnThread(base.Close))
+				base.Close();
+		}
+
+		public override void Refresh()
+		{
+			if (!OnOwnThread(base.Refresh))
+				base.Refresh();
+		}
+
+		public new void SuspendLayout()
+		{
+			if (!OnOwnThread(base.SuspendLayout))
+				base.SuspendLayout();
+		}
+
+		public new void ResumeLayout()
+		{
+			if (!OnOwnThread(base.ResumeLayout))
+				base.ResumeLayout();
+		}
+
+		public new bool TopMost
+		{
+			get { return base.TopMost; }
+			set
+			{
+				if (!OnOwnThread(delegate { base.TopMost = value; }))
+					base.TopMost = value;
+			}
+		}
+
+		/// <summary>
+		/// label1 takes its text from any thread in the same way.
+		/// </summary>
+		public class ProgressLabel : Label
+		{
+			public override string Text
+			{
+				get { return base.Text; }
+				set
+				{
+					if (InvokeRequired && IsHandleCreated && !IsDisposed)
+						BeginInvoke(new MethodInvoker(delegate { base.Text = value; }));
+					else
+						base.Text = value;
+				}
+			}
 		}
 
 	

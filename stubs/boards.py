@@ -237,6 +237,9 @@ class Autopilot:
         # Flight log: erased memory with PRERECORDED seconds of flight already in it.
         self.log = bytearray(b'\xff' * LOG_SIZE)
         self.samples, self.flight_no, self.log_dirty = 0, 1, False
+        # Recording stops after an erase (the aircraft is taken to be on the ground); the next
+        # run of the stand-in is the next flight.
+        self.recording = True
         while self.samples * LOG_INTERVAL < PRERECORDED:
             self.record(self.samples * LOG_INTERVAL)
         for name in (self.firmware_file, 'osd_firmware.bin', 'log.bin'):
@@ -360,7 +363,7 @@ class Autopilot:
         self.log_dirty = True
 
     async def erase_log(self):
-        """Erases the log memory over ~3 s, reporting the address, then restarts recording."""
+        """Erases the log memory over ~3 s, reporting the address; recording stops."""
         self.erasing = True
         try:
             prev = LOG_START
@@ -371,6 +374,7 @@ class Autopilot:
                 await asyncio.sleep(3 / 62)
             self.log[:] = b'\xff' * LOG_SIZE
             self.samples, self.flight_no, self.log_dirty = 0, (self.flight_no + 1) % 256, False
+            self.recording = False
             self.save('log.bin')
             await self.reply(new_report(170, 'I', LOG_SIZE))
         finally:
@@ -472,7 +476,7 @@ class Autopilot:
                     self.stream(rep)
             if now >= next_sample:
                 next_sample = now + LOG_INTERVAL
-                if not self.erasing:
+                if not self.erasing and self.recording:
                     self.record(sim_time())
             if now >= next_save:
                 next_save = now + 5

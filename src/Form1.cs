@@ -79,6 +79,8 @@ namespace autopilot_control_panel
                 new pp_mixers("pp_mixers", 56, 57, 58),
                 new pp_waypoints("pp_waypoints", 59, 60, 61),
                 new pp_logging("pp_logging", 62, 63, 64),
+                new pp_telemetry_layout("pp_telemetry_layout1", 65, 66, 67) { screen_num = 1 },
+                new pp_telemetry_layout("pp_telemetry_layout2", 68, 69, 70) { screen_num = 2 },
                 new pp_gs("pp_gs", 0, 1, 0) };
             TreeNode settingsNode = treeView1.Nodes.Add("Настройки");
             foreach (_base_autopilot_property_page page in settingsPages)
@@ -111,7 +113,14 @@ namespace autopilot_control_panel
 
         private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            if (e.Node.Tag is _base_autopilot_property_page)
+            if (e.Node.Tag is pp_telemetry_layout)
+            {
+                // The grid has nothing to show for an OSD screen: its layout window opens, and
+                // the node's parent is selected again so that the screen can be chosen anew.
+                new telemetry_layout_form((pp_telemetry_layout)e.Node.Tag).ShowDialog(this);
+                treeView1.SelectedNode = e.Node.Parent;
+            }
+            else if (e.Node.Tag is _base_autopilot_property_page)
             {
                 StopMonitoring();
                 shownPage = null;
@@ -480,17 +489,22 @@ namespace autopilot_control_panel
         }
 
         /// <summary>
-        /// The valid pages' settings, one group after another, make the settings file.
+        /// The valid pages' settings, one group after another, make the settings file. The OSD
+        /// screens' groups ("<group #n>") come first: the other pages' loader splits the file on
+        /// "<group>" and ignores what stands before the first one, while a screen group after
+        /// another page's group would run into that page's last value.
         /// </summary>
         internal void SaveSettings(string filename)
         {
-            string text = "";
+            string layouts = "", others = "";
             foreach (_base_autopilot_property_page page in settingsPages)
             {
-                if (page.settingsValid)
-                    text += page.GenerateSettingsString();
+                if (page.settingsValid && page is pp_telemetry_layout)
+                    layouts += page.GenerateSettingsString();
+                else if (page.settingsValid)
+                    others += page.GenerateSettingsString();
             }
-            File.WriteAllText(filename, text);
+            File.WriteAllText(filename, layouts + others);
         }
 
         /// <summary>

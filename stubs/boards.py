@@ -46,6 +46,11 @@ DEVICE_INFO = b'A' + struct.pack('<8H', VID, PID, 0x0100, 0xFF00, 1, 65, 65, 0)
 QUEUE_MAX = 32
 PAGE_GET_IDS = range(20, 69, 3)          # get ids of the 17 settings pages; set = get+1, data = get+2
 VERSIONS_GET = 20
+# The OSD screens' layouts as the firmware starts with them: per item x, y with its flags in the
+# high bits (pp_telemetry_layout's report layout, get ids 65 and 68).
+OSD_LAYOUT = bytes([32, 32, 56, 32, 6, 32, 0, 41, 4, 35, 28, 41, 26, 35, 128, 47, 6, 3, 156, 47, 24, 3,
+                    12, 33, 54, 1, 12, 48, 54, 16, 6, 35, 77, 51, 96, 51, 96, 53, 96, 56, 105, 56, 113,
+                    56, 28, 51, 122, 54, 91, 55, 91, 56, 31, 35, 30, 3])
 AP_VERSION = bytes([2, 1, 7, 14, 3, 12])  # pp_versions P1..P6: 2.1.7, 14.03.2012
 GS_VERSION = '1,0,5,15,06,2012'           # $GSSTA fields 12-17: version and date
 LOG_SIZE, LOG_START, LOG_INTERVAL = 2 * 1024 * 1024, 65536, 0.5
@@ -223,6 +228,7 @@ class Autopilot:
         self.erasing = False
         self.pages = {g: bytearray(58) for g in PAGE_GET_IDS}
         self.pages[VERSIONS_GET][0:6] = AP_VERSION
+        self.pages[65][0:56] = self.pages[68][0:56] = OSD_LAYOUT
         self.osd = bytearray(b'\xff' * 8192)
         # Calibration as the device keeps it (see calibration.json).
         self.mag_min = [c - h for c, h in zip(MAG_CENTER, MAG_HALF)]

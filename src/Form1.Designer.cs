@@ -39,6 +39,11 @@ namespace autopilot_control_panel
             this.downloadLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.viewLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.eraseLogToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.firmwareToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.flashAutopilotToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.flashGroundStationToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.flashOsdToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.firmwareVersionsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.portToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.noPortsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -61,6 +66,7 @@ namespace autopilot_control_panel
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.settingsToolStripMenuItem,
             this.logToolStripMenuItem,
+            this.firmwareToolStripMenuItem,
             this.portToolStripMenuItem,
             this.helpToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
@@ -156,6 +162,50 @@ namespace autopilot_control_panel
             this.eraseLogToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
             this.eraseLogToolStripMenuItem.Text = "Стереть журнал";
             this.eraseLogToolStripMenuItem.Click += new System.EventHandler(this.eraseLogToolStripMenuItem_Click);
+            // 
+            // firmwareToolStripMenuItem
+            // 
+            this.firmwareToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.flashAutopilotToolStripMenuItem,
+            this.flashGroundStationToolStripMenuItem,
+            this.flashOsdToolStripMenuItem,
+            this.firmwareVersionsToolStripMenuItem});
+            this.firmwareToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.lightning;
+            this.firmwareToolStripMenuItem.Name = "firmwareToolStripMenuItem";
+            this.firmwareToolStripMenuItem.Size = new System.Drawing.Size(90, 20);
+            this.firmwareToolStripMenuItem.Text = "Прошивка";
+            // 
+            // flashAutopilotToolStripMenuItem
+            // 
+            this.flashAutopilotToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.plane;
+            this.flashAutopilotToolStripMenuItem.Name = "flashAutopilotToolStripMenuItem";
+            this.flashAutopilotToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.flashAutopilotToolStripMenuItem.Text = "Прошить автопилот";
+            this.flashAutopilotToolStripMenuItem.Click += new System.EventHandler(this.flashAutopilotToolStripMenuItem_Click);
+            // 
+            // flashGroundStationToolStripMenuItem
+            // 
+            this.flashGroundStationToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.satellite;
+            this.flashGroundStationToolStripMenuItem.Name = "flashGroundStationToolStripMenuItem";
+            this.flashGroundStationToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.flashGroundStationToolStripMenuItem.Text = "Прошить наземную станцию";
+            this.flashGroundStationToolStripMenuItem.Click += new System.EventHandler(this.flashGroundStationToolStripMenuItem_Click);
+            // 
+            // flashOsdToolStripMenuItem
+            // 
+            this.flashOsdToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.television;
+            this.flashOsdToolStripMenuItem.Name = "flashOsdToolStripMenuItem";
+            this.flashOsdToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.flashOsdToolStripMenuItem.Text = "Прошить OSD";
+            this.flashOsdToolStripMenuItem.Click += new System.EventHandler(this.flashOsdToolStripMenuItem_Click);
+            // 
+            // firmwareVersionsToolStripMenuItem
+            // 
+            this.firmwareVersionsToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.information;
+            this.firmwareVersionsToolStripMenuItem.Name = "firmwareVersionsToolStripMenuItem";
+            this.firmwareVersionsToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.firmwareVersionsToolStripMenuItem.Text = "Версии прошивок";
+            this.firmwareVersionsToolStripMenuItem.Click += new System.EventHandler(this.firmwareVersionsToolStripMenuItem_Click);
             // 
             // portToolStripMenuItem
             // 
@@ -317,6 +367,11 @@ namespace autopilot_control_panel
         private System.Windows.Forms.ToolStripMenuItem downloadLogToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem viewLogToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem eraseLogToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem firmwareToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem flashAutopilotToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem flashGroundStationToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem flashOsdToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem firmwareVersionsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem portToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem noPortsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;

@@ -621,7 +621,7 @@ namespace autopilot_control_panel
         internal progress_form EraseLog()
         {
             byte[] command = new byte[65];
-            progress_form pf = StartLogProgress();
+            progress_form pf = StartProgress();
             command[1] = 0x55; command[2] = 0xAA; command[3] = 0x55; command[4] = 0xAA;
             command[5] = 0xFE;
             hid.WriteOutputReportBlocking(command);
@@ -630,10 +630,10 @@ namespace autopilot_control_panel
         }
 
         /// <summary>
-        /// While a log thread runs, nothing else reads the autopilot: the live data stop until
-        /// its progress window closes.
+        /// While a log or firmware thread talks to the autopilot, nothing else reads it: the live
+        /// data stop until the thread's progress window closes.
         /// </summary>
-        private progress_form StartLogProgress()
+        private progress_form StartProgress()
         {
             bool monitoring = StopMonitoring();
             EnsureAutopilot();
@@ -655,7 +655,7 @@ namespace autopilot_control_panel
 
         private void downloadLogToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            progress_form pf = StartLogProgress();
+            progress_form pf = StartProgress();
             new log_class().DownloadLog(ref pf, ref hid);
         }
 
@@ -711,6 +711,108 @@ namespace autopilot_control_panel
             dataset.DisplayName(ref bg, Color.Blue, 0);
             bg.Render(gr);
             bg.Dispose();
+        }
+
+        // ***** Firmware *****
+
+        /// <summary>
+        /// Asks for an Intel HEX file; null when none is chosen.
+        /// </summary>
+        private string AskForFirmwareFile(string title)
+        {
+            OpenFileDialog openDialog = new OpenFileDialog();
+            openDialog.Title = title;
+            openDialog.Filter = "Intel HEX (*.hex)|*.hex|*.*|*.*";
+            return openDialog.ShowDialog(this) == DialogResult.OK ? openDialog.FileName : null;
+        }
+
+        /// <summary>
+        /// Flashes a board through dfu-programmer: "at90usb1287" is the autopilot, "at90usb162"
+        /// the ground station (its bootloader command goes through the chosen serial port).
+        /// </summary>
+        internal progress_form FlashThroughDFU(string filename, string cpu)
+        {
+            progress_form pf = StartProgress();
+            pf.Text = dfu_strings.DFUTitle;
+            // The autopilot leaves HID for its bootloader and comes back as a new device.
+            if (cpu == "at90usb1287")
+                pf.FormClosed += (sender, e) =>
+                {
+                    hid.CloseHandles();
+                    UpdateConnectionStatus();
+                };
+            dfu programmer = new dfu();
+            programmer.filename = filename;
+            programmer.ReprogramThroughDFU(ref pf, ref hid, cpu);
+            return pf;
+        }
+
+        private void flashAutopilotToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string filename = AskForFirmwareFile(flashAutopilotToolStripMenuItem.Text);
+            if (filename != null)
+                FlashThroughDFU(filename, "at90usb1287");
+        }
+
+        private void flashGroundStationToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string filename = AskForFirmwareFile(flashGroundStationToolStripMenuItem.Text);
+            if (filename != null)
+                FlashThroughDFU(filename, "at90usb162");
+        }
+
+        /// <summary>
+        /// Sends the OSD firmware of an Intel HEX file through the autopilot; null when the file
+        /// does not parse (the parser has said so).
+        /// </summary>
+        internal progress_form FlashOsd(string filename)
+        {
+            telemetry_firmware firmware = new telemetry_firmware();
+            firmware.HexSource = File.ReadAllText(filename);
+            if (!firmware.ParseHexSource())
+                return null;
+            progress_form pf = StartProgress();
+            pf.Text = dfu_strings.DFUTitle;
+            firmware.UploadFirmware(ref pf, ref hid);
+            return pf;
+        }
+
+        private void flashOsdToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string filename = AskForFirmwareFile(flashOsdToolStripMenuItem.Text);
+            if (filename != null)
+                FlashOsd(filename);
+        }
+
+        /// <summary>
+        /// The autopilot's firmware version (pp_versions, over HID) and the ground station's (its
+        /// $GSSTA line, over the chosen port), with the firmware_versions_strings labels.
+        /// </summary>
+        internal string FirmwareVersions()
+        {
+            pp_versions versions = null;
+            foreach (_base_autopilot_property_page page in settingsPages)
+            {
+                if (page is pp_versions)
+                    versions = (pp_versions)page;
+            }
+            bool monitoring = StopMonitoring();
+            EnsureAutopilot();
+            versions.DownloadSettingsThroughUSB(hid, toolStripStatusLabel1, toolStripProgressBar1, statusStrip1);
+            if (!versions.DownloadSettingsThroughCOM(hid, toolStripStatusLabel1, toolStripProgressBar1, statusStrip1))
+                versions.gs_version_string = versions.gs_date_string = _settings_pages._base_autopilot_property_page_strings.Unknown;
+            UpdateConnectionStatus();
+            if (monitoring)
+                StartMonitoring();
+            return firmware_versions_strings.AutopilotFirmwareVersion + ": " + versions.autopilot_version_string + "\r\n" +
+                firmware_versions_strings.AutopilotFirmwareDate + ": " + versions.autopilot_date_string + "\r\n\r\n" +
+                firmware_versions_strings.GroundStationFirmwareVersion + ": " + versions.gs_version_string + "\r\n" +
+                firmware_versions_strings.GroundStationFirmwareDate + ": " + versions.gs_date_string;
+        }
+
+        private void firmwareVersionsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            MessageBox.Show(this, FirmwareVersions(), firmware_versions_strings.FirmwareVersions, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)

@@ -44,6 +44,9 @@ namespace autopilot_control_panel
             this.flashGroundStationToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.flashOsdToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.firmwareVersionsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.windowsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.imuMonitorToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.dashboardToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.portToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.noPortsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -67,6 +70,7 @@ namespace autopilot_control_panel
             this.settingsToolStripMenuItem,
             this.logToolStripMenuItem,
             this.firmwareToolStripMenuItem,
+            this.windowsToolStripMenuItem,
             this.portToolStripMenuItem,
             this.helpToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
@@ -206,6 +210,32 @@ namespace autopilot_control_panel
             this.firmwareVersionsToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
             this.firmwareVersionsToolStripMenuItem.Text = "Версии прошивок";
             this.firmwareVersionsToolStripMenuItem.Click += new System.EventHandler(this.firmwareVersionsToolStripMenuItem_Click);
+            // 
+            // windowsToolStripMenuItem
+            // 
+            this.windowsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.imuMonitorToolStripMenuItem,
+            this.dashboardToolStripMenuItem});
+            this.windowsToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.monitor;
+            this.windowsToolStripMenuItem.Name = "windowsToolStripMenuItem";
+            this.windowsToolStripMenuItem.Size = new System.Drawing.Size(70, 20);
+            this.windowsToolStripMenuItem.Text = "Окна";
+            // 
+            // imuMonitorToolStripMenuItem
+            // 
+            this.imuMonitorToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.compass;
+            this.imuMonitorToolStripMenuItem.Name = "imuMonitorToolStripMenuItem";
+            this.imuMonitorToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.imuMonitorToolStripMenuItem.Text = "Монитор IMU";
+            this.imuMonitorToolStripMenuItem.Click += new System.EventHandler(this.imuMonitorToolStripMenuItem_Click);
+            // 
+            // dashboardToolStripMenuItem
+            // 
+            this.dashboardToolStripMenuItem.Image = global::autopilot_control_panel.Properties.Resources.dashboard;
+            this.dashboardToolStripMenuItem.Name = "dashboardToolStripMenuItem";
+            this.dashboardToolStripMenuItem.Size = new System.Drawing.Size(230, 22);
+            this.dashboardToolStripMenuItem.Text = "Панель наземной станции";
+            this.dashboardToolStripMenuItem.Click += new System.EventHandler(this.dashboardToolStripMenuItem_Click);
             // 
             // portToolStripMenuItem
             // 
@@ -372,6 +402,9 @@ namespace autopilot_control_panel
         private System.Windows.Forms.ToolStripMenuItem flashGroundStationToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem flashOsdToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem firmwareVersionsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem windowsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem imuMonitorToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem dashboardToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem portToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem noPortsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;

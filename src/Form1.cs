@@ -815,6 +815,24 @@ namespace autopilot_control_panel
             MessageBox.Show(this, FirmwareVersions(), firmware_versions_strings.FirmwareVersions, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
+        // ***** Windows *****
+
+        private void imuMonitorToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            new IMUMonitorForm().Show();
+        }
+
+        /// <summary>
+        /// The ground station's dashboard reads the station over the chosen port.
+        /// </summary>
+        private void dashboardToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            groundstation_dashboard_form dashboard = new groundstation_dashboard_form();
+            dashboard.uHid = hid;
+            dashboard.Show();
+            dashboard.StartMonitoringThread();
+        }
+
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
             new AboutBox1().ShowDialog(this);

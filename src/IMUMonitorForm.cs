@@ -499,7 +499,7 @@ namespace autopilot_control_panel
 					data_string_c += "\n  Q0: " + q0.ToString("F6") + " Q1: " + q1.ToString("F6") + " Q2: " + q2.ToString("F6") + " Q3: " + q3.ToString("F6");
 
 					// Put message into the message window
-					label1.Text = data_string_c;
+					Invoke((MethodInvoker)delegate { label1.Text = data_string_c; });
 				}
 				catch (Exception)
 				{
@@ -507,9 +507,9 @@ namespace autopilot_control_panel
 
 				try
 				{
-					// Locks on the form instance while the status text and buffered drawing are
-					// updated.
-					lock (this)
+					// The status text and the buffered drawing are done on the form's own thread:
+					// Mono's text drawing must not run on two threads at once.
+					Invoke((MethodInvoker)delegate
 					{
 						toolStripStatusLabel1.Text = "Poll cycle: " + ticks.ToString() + ", bytes in port left: " + bytes_left_in_port.ToString();
 
@@ -584,7 +584,7 @@ namespace autopilot_control_panel
 						// released each time.
 						if (buffer != null) buffer.Dispose();
 						if (graphics != null) graphics.Dispose();
-					}
+					});
 				}
 				catch (Exception)
 				{

@@ -193,6 +193,10 @@ namespace autopilot_control_panel
                 }   
                 try
                 {
+                    // The labels and the gauges are drawn on the form's own thread: Mono's text
+                    // drawing must not run on two threads at once.
+                    Invoke((MethodInvoker)delegate
+                    {
                     string datatype = groundstation_dashboard_strings.DataTypeUnknown;
                     if (gsDataType == (Int32)uart.DATA_CHUNK_TYPE_ENUM.DATA_CHUNK_TYPE__OSD_AP)
                         datatype = groundstation_dashboard_strings.DataTypeOSDAP;
@@ -261,7 +265,7 @@ namespace autopilot_control_panel
                     cr.Height = cr.Height - this.menuStrip1.Height - this.statusStrip1.Height;
                     r = this.gs_panel_up.DisplayRectangle;
                     r.Location = gs_panel_up.Location;
-                    r.Location.Offset(gs_panel_up.Parent.Location);
+                    r.Offset(gs_panel_up.Parent.Location);
 
                     scale.SetType(scale_type_enum.scale_roll);
                     scale.SetPosition(1.0f / 6.0f);
@@ -290,6 +294,7 @@ namespace autopilot_control_panel
                     // If an exception fires before this point, the catch skips both Dispose calls.
                     if (bg != null) bg.Dispose();
                     if (gr != null) gr.Dispose();
+                    });
                 }
                 catch (Exception)
                 {

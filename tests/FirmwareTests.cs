@@ -50,15 +50,20 @@ namespace autopilot_control_panel.Tests
             Assert.Equal(image, Board("osd_firmware.bin"));
         }
 
-        [Fact]
-        public void AutopilotIsFlashedThroughDfuProgrammer()
+        [Theory]
+        [InlineData("at90usb1287", "autopilot_firmware.bin")]
+        [InlineData("at90usb162", "station_firmware.bin")]
+        public void BoardIsFlashedThroughDfuProgrammer(string cpu, string board)
         {
             // dfu.cs runs firmware/dfu-programmer.exe next to the program: here the test host.
             string tool = Path.Combine(Application.StartupPath, "firmware", "dfu-programmer.exe");
             Directory.CreateDirectory(Path.Combine(Application.StartupPath, "firmware", "ap_firmware"));
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "firmware", "ta_firmware"));
             System.Diagnostics.Process.Start("ln", "-sf \"" + Path.Combine(Boards.StubsDir, "dfu-programmer") + "\" \"" + tool + "\"").WaitForExit();
+            // The station gets its bootloader command through the chosen port.
+            form.hid.SerialPort.PortName = Boards.StationPort;
 
-            progress_form pf = form.FlashThroughDFU(file, "at90usb1287");
+            progress_form pf = form.FlashThroughDFU(file, cpu);
             // The thread ends with its result in a message box of its own: the test closes it.
             Form box = null;
             for (int i = 0; i < 600 && box == null; i++)
@@ -70,7 +75,17 @@ namespace autopilot_control_panel.Tests
             Assert.Equal(dfu_strings.DFUTitle, box.Text);
             box.BeginInvoke(new MethodInvoker(box.Close));
             Assert.True(pf.dfu_thread.Join(10000));
-            Assert.Equal(image, Board("autopilot_firmware.bin"));
+            Assert.Equal(image, Board(board));
+        }
+
+        [Fact]
+        public void VersionsOfBothBoardsAreShown()
+        {
+            form.hid.SerialPort.PortName = Boards.StationPort;
+            string versions = form.FirmwareVersions();
+            Assert.Contains(firmware_versions_strings.AutopilotFirmwareVersion + ": 2.1.7", versions);
+            Assert.Contains(firmware_versions_strings.GroundStationFirmwareVersion + ": 1.0.5", versions);
+            Assert.Contains(firmware_versions_strings.GroundStationFirmwareDate + ": 15.06.2012", versions);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -23,6 +24,67 @@ namespace autopilot_control_panel.Tests
             double[] expected = { Math.Cos(roll / 2), Math.Sin(roll / 2), 0, 0 };
             for (int i = 0; i < 4; i++)
                 Assert.InRange(filter.Quaternion[i], expected[i] - 0.015, expected[i] + 0.015);
+        }
+    }
+
+    [Collection("boards")]
+    public class ImuMonitorTests
+    {
+        public ImuMonitorTests(Boards boards)
+        {
+        }
+
+        [Fact]
+        public void ImuLinesAreShown()
+        {
+            IMUMonitorForm monitor = new IMUMonitorForm();
+            monitor.Show();
+            // The port menu lists /dev ports; the test's board is elsewhere, so its item is made
+            // here and handed to the menu's own handler.
+            typeof(IMUMonitorForm).GetMethod("selectComPort_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(monitor, new object[] { new ToolStripMenuItem(Environment.GetEnvironmentVariable("BOARDS_IMU_LINK")), EventArgs.Empty });
+            for (int i = 0; i < 60; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            try
+            {
+                string text = monitor.Controls.Find("label1", true).Single().Text;
+                Assert.Contains("Gyro:", text);
+                Assert.Contains("Roll:", text);
+            }
+            finally
+            {
+                monitor.Close();
+            }
+        }
+    }
+
+    [Collection("boards")]
+    public class GroundStationServoTests
+    {
+        public GroundStationServoTests(Boards boards)
+        {
+        }
+
+        [Fact]
+        public void ServoEditorMovesThePan()
+        {
+            pp_gs station = new pp_gs("pp_gs", 0, 1, 0);
+            station.SetHid(new Hid());
+            station._hid.SerialPort.PortName = Boards.StationPort;
+            station._hid.SerialPort.Open();
+            station.servo_type = 0;
+            station.UpdateServo(1810);
+            station._hid.SerialPort.Close();
+            string state = "";
+            for (int i = 0; i < 50 && !state.Contains("\"pan_us\": 1810"); i++)
+            {
+                Thread.Sleep(100);
+                state = System.IO.File.ReadAllText(System.IO.Path.Combine(Boards.StateDir, "station_settings.json"));
+            }
+            Assert.Contains("\"pan_us\": 1810", state);
         }
     }
 

@@ -18,10 +18,9 @@ Socket connections; the first byte is the type, numbers are little-endian:
      'r' -> 'R' + u16 length + the next input report of this handle's queue (waits for one);
      'w' + u16 length + an output report for the autopilot (no reply).
   D  dfu-programmer: cpu name + '\n', then an op byte:
-     'E' erase the flash image; 'L' leave DFU mode and run;
+     'E' erase the flash image;
      'F' + u32 segment count + count x (u32 address, u32 length, data): write, then run.
      Reply u8: 1 = done, 0 = no device present (not in DFU mode), 2 = beyond the flash size.
-  S  status: reply a JSON object (the boards' modes and counters), then close.
 """
 import asyncio
 import json
@@ -695,11 +694,6 @@ async def client(reader, writer):
             await hid_handle(reader, writer)
         elif kind == b'D':
             await dfu_request(reader, writer)
-        elif kind == b'S':
-            writer.write(json.dumps({
-                'autopilot': ap.mode, 'station': gs.mode, 'handles': len(ap.writers),
-                'read_handles': len(ap.queues), 'log_samples': ap.samples, 'flight': ap.flight_no,
-                'downloading': ap.burst is not None, 'erasing': ap.erasing}).encode())
         await writer.drain()
     except (asyncio.IncompleteReadError, ConnectionError):
         pass
@@ -768,7 +762,7 @@ async def dfu_request(reader, writer):
         for addr, data in segments:
             board.firmware[addr:addr + len(data)] = data
     save(board.firmware_file, board.firmware)
-    if op in (b'F', b'L'):
+    if op == b'F':
         board.run()
     writer.write(b'\1')
 

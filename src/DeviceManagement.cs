@@ -452,6 +452,8 @@ namespace autopilot_control_panel
                     requiredSize,
                     out requiredSize);
             }
+            // A name that matches no class gives no GUID.
+            Array.Resize(ref GuidArray, (int)requiredSize);
 
             return GuidArray;
         }
@@ -462,7 +464,8 @@ namespace autopilot_control_panel
         /// <remarks>If no devices are found, a zero-sized array is returned.</remarks>
         public static string[] GetFriendlyNames(Guid guid)
         {
-            // Room for 128 names; the array is trimmed to the number found at the end.
+            // Room for 128 names, doubled when full; the array is trimmed to the number found at
+            // the end.
             var friendly_names = new string[128];
             int counter = 0;
             // 0x2 | 0x8 is DIGCF_PRESENT | DIGCF_PROFILE, so guid is a setup class here, not an
@@ -472,39 +475,47 @@ namespace autopilot_control_panel
             // ToInt64 makes the -1 comparison work for both 32- and 64-bit handles.
             if (dev_info.ToInt64() != INVALID_HANDLE_VALUE)
             {
-                for (int i = 0; ; i++)
+                try
                 {
-                    var dev_info_data = new SP_DEVINFO_DATA();
-                    // cbSize is set on each fresh structure before enumeration.
-                    dev_info_data.cbSize = Marshal.SizeOf(dev_info_data);
-                    if (SetupDiEnumDeviceInfo(dev_info, i, ref dev_info_data) == 0)
+                    for (int i = 0; ; i++)
                     {
-                        // no more devices in the device information set
-                        break;
-                    }
-                    uint dataType;
-                    var buffer = new byte[BUFFER_SIZE];
-                    uint requiredSize;
-                    // Devices without a friendly name fail this call and are skipped without
-                    // advancing counter. On success requiredSize counts the 2-byte terminator: a
-                    // 4-character name gives 10 bytes, of which 8 are decoded.
-                    if (SetupDiGetDeviceRegistryProperty(
-                        dev_info,
-                        ref dev_info_data,
-                        (uint)SPDRP.FRIENDLYNAME,
-                        out dataType,
-                        buffer,
-                        BUFFER_SIZE,
-                        out requiredSize))
-                    {
-                        // The Unicode chars include a terminating '\0', so subtract 1.
-                        var friendlyName = Encoding.Unicode.GetString(buffer, 0, (Int32)requiredSize - 2);
-                        friendly_names[counter] = String.Copy(friendlyName);
-                        counter = counter + 1;
+                        var dev_info_data = new SP_DEVINFO_DATA();
+                        // cbSize is set on each fresh structure before enumeration.
+                        dev_info_data.cbSize = Marshal.SizeOf(dev_info_data);
+                        if (SetupDiEnumDeviceInfo(dev_info, i, ref dev_info_data) == 0)
+                        {
+                            // no more devices in the device information set
+                            break;
+                        }
+                        uint dataType;
+                        var buffer = new byte[BUFFER_SIZE];
+                        uint requiredSize;
+                        // Devices without a friendly name fail this call and are skipped without
+                        // advancing counter. On success requiredSize counts the 2-byte terminator: a
+                        // 4-character name gives 10 bytes, of which 8 are decoded.
+                        if (SetupDiGetDeviceRegistryProperty(
+                            dev_info,
+                            ref dev_info_data,
+                            (uint)SPDRP.FRIENDLYNAME,
+                            out dataType,
+                            buffer,
+                            BUFFER_SIZE,
+                            out requiredSize))
+                        {
+                            // The Unicode chars include a terminating '\0', so subtract 1.
+                            var friendlyName = Encoding.Unicode.GetString(buffer, 0, (Int32)requiredSize - 2);
+                            if (counter == friendly_names.Length)
+                                Array.Resize(ref friendly_names, counter * 2);
+                            friendly_names[counter] = String.Copy(friendlyName);
+                            counter = counter + 1;
+                        }
                     }
                 }
-                // The set is destroyed only when a valid handle was returned.
-                SetupDiDestroyDeviceInfoList(dev_info);
+                finally
+                {
+                    // The set is destroyed only when a valid handle was returned.
+                    SetupDiDestroyDeviceInfoList(dev_info);
+                }
             }
             // With no devices, or an invalid handle, this yields a zero-length array.
             Array.Resize(ref friendly_names, counter);

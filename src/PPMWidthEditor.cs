@@ -26,9 +26,11 @@ namespace autopilot_control_panel
             {
                 gs_servoposition_uieditor_frm uiform = new gs_servoposition_uieditor_frm();
                 uiform._pp_gs = (pp_gs)context.Instance;
+                bool opened = false;
                 try
                 {
                     uiform._pp_gs._hid.SerialPort.Open();
+                    opened = true;
                     uiform._pp_gs._hid.SerialPort.DiscardOutBuffer();
                     // The servo type follows the first character of the property's category: '1'
                     // selects type 0, anything else type 1.
@@ -51,11 +53,17 @@ namespace autopilot_control_panel
                     // Converted back to milliseconds with three decimals, e.g. 1500 becomes
                     // "1.500".
                     value = (uiform._mc/1000f).ToString("F3");
-                    // Any failure, such as a port already open or empty digits, is swallowed and
-                    // the unchanged value is returned; the port may then stay open.
                     uiform._pp_gs._hid.SerialPort.Close();
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    // Any failure, such as a port already open or empty digits, is shown, the port
+                    // opened here is closed again, and the unchanged value is returned.
+                    if (opened)
+                        uiform._pp_gs._hid.SerialPort.Close();
+                    MessageBox.Show(_settings_pages._base_autopilot_property_page_strings.WritingDataToGSError1 + "\r\n\r\n" + ex.Message,
+                        _settings_pages._base_autopilot_property_page_strings.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
             return value;
         }

@@ -28,8 +28,9 @@ namespace autopilot_control_panel
         void proc_DataReceived(object sender, System.Diagnostics.DataReceivedEventArgs e)
         {
             // Output and error lines arrive on thread-pool callbacks and are both added to the
-            // same buffer. The buffer is reset before each programmer run.
-            dfu_result = dfu_result + e.Data + "\r\n";
+            // same buffer, one at a time. The buffer is reset before each programmer run.
+            lock (this)
+                dfu_result = dfu_result + e.Data + "\r\n";
         }
 
         private void run_driver_installer()
@@ -42,6 +43,7 @@ namespace autopilot_control_panel
             driver_installer.StartInfo.CreateNoWindow = true;
             driver_installer.Start();
             driver_installer.WaitForExit();
+            driver_installer.Dispose();
         }
 
 
@@ -68,7 +70,9 @@ namespace autopilot_control_panel
             // so dfu_result is complete once this returns.
             dfu_prog.WaitForExit();
 
-            return (dfu_prog.ExitCode);
+            int exitcode = dfu_prog.ExitCode;
+            dfu_prog.Dispose();
+            return (exitcode);
         }
 
         public void ReprogramThroughDFU(ref progress_form frm, ref Hid hid, string scpu)
@@ -106,8 +110,9 @@ namespace autopilot_control_panel
 
 
 
-            // and allocate some memory
-            p = System.Runtime.InteropServices.Marshal.AllocHGlobal(256);
+            // and allocate some memory, once for this object; the finalizer releases it
+            if (p == IntPtr.Zero)
+                p = System.Runtime.InteropServices.Marshal.AllocHGlobal(256);
 
             // save the arguments for future processing
             f = frm;
@@ -186,7 +191,7 @@ namespace autopilot_control_panel
                 }
                 catch (Exception ex1)
                 {
-                    MessageBox.Show(f, dfu_strings.ConnectingInDFUModeError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    f.ShowMessage(dfu_strings.ConnectingInDFUModeError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     f.Close();
                     return;
                 }
@@ -211,9 +216,7 @@ namespace autopilot_control_panel
 
                     // if there is no device yet, wait a second and try again
                     exitcode = 0;
-                    // A greater-than-zero test only matches when the phrase is not at the very
-                    // start of the output.
-                    if (dfu_result.IndexOf("no device present") > 0)
+                    if (dfu_result.IndexOf("no device present") >= 0)
                     {
                         exitcode = 1;
                         f.label1.Text = dfu_strings.WaitingForBoardToEnterDFUMode + ": " + dfu_timeout + " " + _base_autopilot_property_page_strings.Second;
@@ -239,7 +242,7 @@ namespace autopilot_control_panel
             }
             catch (Exception ex1)
             {
-                MessageBox.Show(f, dfu_strings.WaitingForBoardToEnterDFUModeError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                f.ShowMessage(dfu_strings.WaitingForBoardToEnterDFUModeError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (f.IsDisposed == false)
                 {
                     f.Close();
@@ -287,7 +290,7 @@ namespace autopilot_control_panel
                 catch (Exception ex1)
                 {
                     resp2 = 0;
-                    MessageBox.Show(f, dfu_strings.WritingNewFirmwareError , dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    f.ShowMessage(dfu_strings.WritingNewFirmwareError , dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     if (f.IsDisposed == false)
                     {
                         f.Close();
@@ -300,14 +303,14 @@ namespace autopilot_control_panel
                 }
                 else
                 {
-                    MessageBox.Show(f, dfu_strings.WritingNewFirmwareError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    f.ShowMessage(dfu_strings.WritingNewFirmwareError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     if (f.IsDisposed == false)
                     {
                         f.Close();
                     }
                     return;
                 }
-                MessageBox.Show(f, dfu_strings.DFUComplete , dfu_strings.DFUTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                f.ShowMessage(dfu_strings.DFUComplete , dfu_strings.DFUTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 if (f.IsDisposed == false)
                 {
                     f.Close();
@@ -315,7 +318,7 @@ namespace autopilot_control_panel
             }
             else
             {
-                MessageBox.Show(f, dfu_strings.WaitingForBoardToEnterDFUModeError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                f.ShowMessage(dfu_strings.WaitingForBoardToEnterDFUModeError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (f.IsDisposed == false)
                 {
                     f.Close();
@@ -335,6 +338,11 @@ namespace autopilot_control_panel
                 unsafe { ((byte*)p.ToPointer())[i] = (byte)s[i]; }
             }
             unsafe { ((byte*)p.ToPointer())[s.Length] = 0; }
+        }
+
+        ~dfu()
+        {
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(p);
         }
     }
 }

@@ -121,9 +121,10 @@ namespace autopilot_control_panel
             // Overwrites the field so the worker thread sends the reset command matching this CPU.
             cpu = scpu;
 
-            // One 256-byte native buffer is reused for both the device name and the file name.
-            // Each string plus its terminator must fit in it.
-            p = Marshal.AllocHGlobal(256);
+            // One native buffer, made once for this object, is reused for both the device name and
+            // the file name; it grows to fit a longer one, and the finalizer releases it.
+            if (p == IntPtr.Zero)
+                p = Marshal.AllocHGlobal(256);
 
             f = frm;
             h = hid;
@@ -297,7 +298,7 @@ namespace autopilot_control_panel
                 }
                 catch
                 {
-                    MessageBox.Show(f,
+                    f.ShowMessage(
                         dfu_strings.ConnectingInDFUModeError,
                         dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                     );
@@ -325,7 +326,7 @@ namespace autopilot_control_panel
             }
             catch
             {
-                MessageBox.Show(f,
+                f.ShowMessage(
                     dfu_strings.WaitingForBoardToEnterDFUModeError,
                     dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
@@ -338,7 +339,7 @@ namespace autopilot_control_panel
             // Reached when every attempt failed without an exception.
             if (result != 1)
             {
-                MessageBox.Show(f,
+                f.ShowMessage(
                     dfu_strings.WaitingForBoardToEnterDFUModeError,
                     dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
@@ -359,7 +360,7 @@ namespace autopilot_control_panel
             }
             catch
             {
-                MessageBox.Show(f,
+                f.ShowMessage(
                     dfu_strings.ErasingFirmwareError,
                     dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
@@ -373,7 +374,7 @@ namespace autopilot_control_panel
             }
             else
             {
-                MessageBox.Show(f,
+                f.ShowMessage(
                     dfu_strings.ErasingFirmwareError,
                     dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
@@ -392,7 +393,7 @@ namespace autopilot_control_panel
             }
             catch
             {
-                MessageBox.Show(f,
+                f.ShowMessage(
                     dfu_strings.BlankCheckError,
                     dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
@@ -406,7 +407,7 @@ namespace autopilot_control_panel
             }
             else
             {
-                MessageBox.Show(f,
+                f.ShowMessage(
                     dfu_strings.BlankCheckError,
                     dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
@@ -426,7 +427,7 @@ namespace autopilot_control_panel
             {
                 erase_result = 0;
                 
-                MessageBox.Show(f,
+                f.ShowMessage(
                     dfu_strings.WritingNewFirmwareError,
                     dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
@@ -442,7 +443,7 @@ namespace autopilot_control_panel
             }
             else
             {
-                MessageBox.Show(f,
+                f.ShowMessage(
                     dfu_strings.WritingNewFirmwareError,
                     dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
@@ -450,7 +451,7 @@ namespace autopilot_control_panel
                 return;
             }
 
-            MessageBox.Show(f,
+            f.ShowMessage(
                    dfu_strings.DFUComplete,
                    dfu_strings.DFUTitle, MessageBoxButtons.OK, MessageBoxIcon.Information
             );
@@ -459,18 +460,25 @@ namespace autopilot_control_panel
         }
 
         /// <summary>
-        /// Writes s into the shared native buffer one byte per char (the low 8 bits of each UTF-16
-        /// unit), followed by a 0 terminator. It needs s.Length + 1 &lt;= 256.
+        /// Writes s into the shared native buffer in the system's ANSI code page, followed by a 0
+        /// terminator; the buffer grows to hold it.
         /// </summary>
         private unsafe void string2char_unmanaged(string s)
         {
+            byte[] bytes = System.Text.Encoding.Default.GetBytes(s);
+            p = Marshal.ReAllocHGlobal(p, (IntPtr)(bytes.Length + 1));
             byte* v = (byte*)p.ToPointer();
 
-            for (int i = 0; i < s.Length; i++)
+            for (int i = 0; i < bytes.Length; i++)
             {
-                v[i] = (byte)s[i];
+                v[i] = bytes[i];
             }
-            v[s.Length] = 0;
+            v[bytes.Length] = 0;
+        }
+
+        ~dfu_using_FLIP()
+        {
+            Marshal.FreeHGlobal(p);
         }
     }
 }

@@ -338,18 +338,21 @@ namespace autopilot_control_panel
                 uBar.Value = 75; uStrip.Update();
 
                 uHid.SerialPort.Close();
-                // If no settings line was found, the error box is shown, but the method still goes
-                // on to report success and return true.
+                // If no settings line was found, the error box is shown and the method reports
+                // failure.
                 if (i < 200) {
                     MessageBox.Show(_base_autopilot_property_page_strings.ReadingDataFromGSError, _base_autopilot_property_page_strings.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 uLabel.Text = _base_autopilot_property_page_strings.Successful;
                 uBar.Value = 0; uStrip.Update();
-                result = true;
+                result = (i >= 200);
                 uBar.Visible = false; uLabel.Visible = false;
             }
             catch (Exception ex1)
             {
+                // The port was closed before it was opened here, so it is closed again.
+                if (uHid.SerialPort.IsOpen)
+                    uHid.SerialPort.Close();
                 MessageBox.Show(_base_autopilot_property_page_strings.ReadingDataFromGSError, _base_autopilot_property_page_strings.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 uBar.Visible = false; uLabel.Visible = false;
             };
@@ -407,6 +410,8 @@ namespace autopilot_control_panel
 			}
 			catch (Exception ex1)
 			{
+				if (uHid.SerialPort.IsOpen)
+					uHid.SerialPort.Close();
 				MessageBox.Show(_base_autopilot_property_page_strings.WritingDataToGSError1, _base_autopilot_property_page_strings.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 uBar.Visible = false; uLabel.Visible = false;
 			};

@@ -41,8 +41,9 @@ namespace autopilot_control_panel
 		public string gs_date_string;
 
 		/// <summary>
-		/// Reads up to 20 lines, waiting up to 10 s for each, until the first $GSSTA line. Any
-		/// exception, such as a timeout or a line with too few fields, makes this return false.
+		/// Reads up to 20 lines, waiting up to 10 s for each, until the first $GSSTA line. No such
+		/// line, or any exception, such as a timeout or a line with too few fields, makes this
+		/// return false; the port is closed again in either case.
 		/// </summary>
 		public bool DownloadSettingsThroughCOM(Hid uHid, ToolStripStatusLabel uLabel, ToolStripProgressBar uBar, ToolStrip uStrip)
 		{
@@ -50,6 +51,7 @@ namespace autopilot_control_panel
 			string read_string;
 			string[] parts;
 			int i;
+			bool opened = false;
 			try
 			{
 				uLabel.Text = ("Открытие порта");
@@ -57,6 +59,7 @@ namespace autopilot_control_panel
 				uStrip.Update();
 				uHid.SerialPort.ReadTimeout = (10000);
 				uHid.SerialPort.Open();
+				opened = true;
 				uLabel.Text = ("Чтение данных");
 				uBar.Value = (50);
 				uStrip.Update();
@@ -90,10 +93,13 @@ namespace autopilot_control_panel
 				uLabel.Text = ("Ожидание команды");
 				uBar.Value = (0);
 				uStrip.Update();
-				result = true;
+				// i is past 20 only when a $GSSTA line was found.
+				result = (i > 20);
 			}
 			catch (System.Exception)
 			{
+				if (opened)
+					uHid.SerialPort.Close();
 				result = false;
 			}
 			return result;

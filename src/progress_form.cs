@@ -82,6 +82,17 @@ namespace autopilot_control_panel
 		}
 
 		/// <summary>
+		/// The firmware and log threads tell their result in a message box owned by this window;
+		/// it is shown on the window's own thread, and the calling thread waits until it is closed.
+		/// </summary>
+		public DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+		{
+			if (InvokeRequired && IsHandleCreated && !IsDisposed)
+				return (DialogResult)Invoke(new Func<DialogResult>(delegate { return ShowMessage(text, caption, buttons, icon); }));
+			return MessageBox.Show(this, text, caption, buttons, icon);
+		}
+
+		/// <summary>
 		/// label1 takes its text from any thread in the same way.
 		/// </summary>
 		public class ProgressLabel : Label

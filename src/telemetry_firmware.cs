@@ -221,7 +221,7 @@ namespace autopilot_control_panel
                 // byte.
                 if ((k == 1000) || ((kk % 2 == 1) && (l == 0)))
                 {
-                    MessageBox.Show(dfu_strings.OSDWriteNewFirmwareError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    f.ShowMessage(dfu_strings.OSDWriteNewFirmwareError, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -233,7 +233,8 @@ namespace autopilot_control_panel
                 if (cc % 32 == 0)
                 {
                     f.UpdateProgress(cc * 1000 / 8192);
-                    // This label is updated from the worker thread, not from the UI thread.
+                    // Set from the worker thread; progress_form's label hands the text to its own
+                    // thread.
                     f.label1.Text = dfu_strings.WritingNewFirmware + " :" + (cc * 100 / 8192) + "%, " + cc + " " + _base_autopilot_property_page_strings.Bytes;
                 }
             }

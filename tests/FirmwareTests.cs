@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -63,19 +64,62 @@ namespace autopilot_control_panel.Tests
             // The station gets its bootloader command through the chosen port.
             form.hid.SerialPort.PortName = Boards.StationPort;
 
-            progress_form pf = form.FlashThroughDFU(file, cpu);
-            // The thread ends with its result in a message box of its own: the test closes it.
-            Form box = null;
-            for (int i = 0; i < 600 && box == null; i++)
+            // The thread ends with its result in a message box on the progress window's thread,
+            // this one: the test closes it from a timer of this thread.
+            string title = null;
+            bool ownThread = false;
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+            closer.Tick += (sender, e) =>
             {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                if (box == null)
+                    return;
+                closer.Stop();
+                title = box.Text;
+                ownThread = !box.InvokeRequired;
+                box.Close();
+            };
+            closer.Start();
+            progress_form pf = form.FlashThroughDFU(file, cpu);
+            for (int i = 0; i < 600 && title == null; i++)
+            {
+                Application.DoEvents();
                 Thread.Sleep(100);
-                box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
             }
-            Assert.NotNull(box);
-            Assert.Equal(dfu_strings.DFUTitle, box.Text);
-            box.BeginInvoke(new MethodInvoker(box.Close));
+            closer.Dispose();
+            Assert.Equal(dfu_strings.DFUTitle, title);
+            Assert.True(ownThread);
             Assert.True(pf.dfu_thread.Join(10000));
             Assert.Equal(image, Board(board));
+        }
+
+        [Fact]
+        public void StationVersionThatCannotBeReadLeavesThePortClosed()
+        {
+            // A station whose status line is cut short, so that reading it fails after the port
+            // is open.
+            string link = Path.Combine(Path.GetTempPath(), "autopilot-test-short-station");
+            File.Delete(link);
+            ProcessStartInfo info = new ProcessStartInfo("python3", "-c \"import os,sys,time,tty; m,s=os.openpty(); tty.setraw(s); os.symlink(os.ttyname(s),sys.argv[1]); print('ready',flush=True); [os.write(m,b'$GSSTA,1\\n') and time.sleep(0.05) for _ in iter(int,1)]\" " + link);
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            info.EnvironmentVariables.Remove("LD_PRELOAD");
+            using (Process station = Process.Start(info))
+            {
+                try
+                {
+                    Assert.Equal("ready", station.StandardOutput.ReadLine());
+                    form.hid.SerialPort.PortName = link;
+                    pp_versions versions = form.settingsPages.OfType<pp_versions>().Single();
+                    Assert.False(versions.DownloadSettingsThroughCOM(form.hid, new ToolStripStatusLabel(), new ToolStripProgressBar(), new StatusStrip()));
+                    Assert.False(form.hid.SerialPort.IsOpen);
+                }
+                finally
+                {
+                    station.Kill();
+                    File.Delete(link);
+                }
+            }
         }
 
         [Fact]

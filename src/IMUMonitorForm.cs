@@ -378,7 +378,9 @@ namespace autopilot_control_panel
 					}
 
 					// When the port is closed or not yet chosen the string is empty. Int16.Parse
-					// then throws and the catch leaves all sensor values as they were last time.
+					// then throws; the catch zeroes the gyro rates, so the integration and the
+					// filters do not keep turning on an old rate, and leaves the other values as
+					// they were last time.
 					string tmpstring = named_value_string;
 					// A line is expected to hold at least 13 comma-separated fields: nine integers
 					// (gyro, accel, mag XYZ) followed by the four quaternion components. Fewer
@@ -425,7 +427,8 @@ namespace autopilot_control_panel
 				}
 				catch (Exception)
 				{
-					// No data can be read from the serial port, do nothing
+					// No data can be read from the serial port: no rotation is assumed
+					gyro_X = gyro_Y = gyro_Z = 0;
 				}
 
 				try
@@ -647,8 +650,10 @@ namespace autopilot_control_panel
 		private void selectComPort_Click(object sender, EventArgs e)
 		{
 			serialPortName = ((ToolStripMenuItem)sender).Text;
-			// 115200 baud with default framing. Open throws if the port is missing or in use, and
-			// choosing again replaces the reference without closing the earlier port.
+			// 115200 baud with default framing. Open throws if the port is missing or in use;
+			// choosing again first closes the earlier port.
+			if (serialPort != null)
+				serialPort.Close();
 			serialPort = new SerialPort(serialPortName, 115200);
 			serialPort.Open();
 		}

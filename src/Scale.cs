@@ -264,6 +264,9 @@ namespace autopilot_control_panel {
             if (value <= max && value >= min) {
                 g.FillRectangle(whitebrush, x - 5, curoffset - 1, 10, 3);
             }
+            lgb1.Dispose();
+            lgb2.Dispose();
+            sf.Dispose();
         }
 
         /// <summary>
@@ -417,8 +420,11 @@ namespace autopilot_control_panel {
             yto = y - (im + 0) * (float)Math.Cos(angle);
             g.DrawLine(whitepen, xfrom, yfrom, xto, yto);
 
-            int imsrc_w = Properties.Resources.pakfa_top_big_transparent.Width;
-            int imsrc_h = Properties.Resources.pakfa_top_big_transparent.Height;
+            // Each read of the resource makes a new bitmap, so it is read once and released after
+            // drawing.
+            Bitmap plane = Properties.Resources.pakfa_top_big_transparent;
+            int imsrc_w = plane.Width;
+            int imsrc_h = plane.Height;
             // imangle is the angle of the image diagonal, atan(h/w). Rotating the heading by
             // ±imangle places three image corners on a circle of radius im − 12, so the picture
             // keeps its proportions while it turns. For the parallelogram overload of DrawImage,
@@ -433,7 +439,8 @@ namespace autopilot_control_panel {
             pt[0].Y = y - (im - 12) * (float)Math.Cos(angle + imangle - (Math.PI * 0.5f));
             pt[2].X = x + (im - 12) * (float)Math.Sin(angle - imangle - (Math.PI * 0.5f));
             pt[2].Y = y - (im - 12) * (float)Math.Cos(angle - imangle - (Math.PI * 0.5f));
-            g.DrawImage(Properties.Resources.pakfa_top_big_transparent, pt);
+            g.DrawImage(plane, pt);
+            plane.Dispose();
 
             // The heading text is placed just inside the rim in the direction of the heading, with
             // no decimals.
@@ -447,6 +454,13 @@ namespace autopilot_control_panel {
             g.DrawString("E", lcd_font, whitebrush_t, x + im - 4, y, sf);
             g.DrawString("S", lcd_font, whitebrush_t, x, y + im - 4, sf);
             g.DrawString("W", lcd_font, whitebrush_t, x - im + 4, y, sf);
+            gp_in.Dispose();
+            gp_out.Dispose();
+            reg.Dispose();
+            reg2.Dispose();
+            whitebrush_gradient_ring.Dispose();
+            greenbrush_gradient.Dispose();
+            amberbrush_gradient.Dispose();
         }
 
         /// <summary>
@@ -500,12 +514,16 @@ namespace autopilot_control_panel {
                     if (c < 200) {
                         Pen pen_fade = new Pen(Color.FromArgb((200 - c) / 1, 255, 255, 255), 6.2f);
                         g.DrawLine(pen_fade, xfrom, yfrom, xto, yto);
+                        pen_fade.Dispose();
                     }
                     c = (int)(200f * Math.Abs(Math.Sin(i * ang_step / 3f + time * 10f)));
                     if (c < 20) {
                         Pen pen_fade = new Pen(Color.FromArgb((200 - c * 10) / 3, 255, 255, 255), 6.2f);
                         g.DrawLine(pen_fade, xfrom, yfrom, xto, yto);
+                        pen_fade.Dispose();
                     }
+                    whiteweakpen.Dispose();
+                    greenpen.Dispose();
                 }
             }
         }
@@ -672,8 +690,9 @@ namespace autopilot_control_panel {
             yto = y + (im + 0) * (float)Math.Sin(angle);
             g.DrawLine(whitepen, xfrom, yfrom, xto, yto);
 
-            int imsrc_w = Properties.Resources.pakfa_back_big_transparent.Width;
-            int imsrc_h = Properties.Resources.pakfa_back_big_transparent.Height;
+            Bitmap plane = Properties.Resources.pakfa_back_big_transparent;
+            int imsrc_w = plane.Width;
+            int imsrc_h = plane.Height;
             float imratio = (float)imsrc_h / (float)imsrc_w;
             float imangle = (float)Math.Atan(imratio);
             PointF[] pt = new PointF[3];
@@ -695,7 +714,8 @@ namespace autopilot_control_panel {
             pt[0].Y = y - (im - 12) * (float)Math.Sin(angle + imangle);
             pt[2].X = x + (im - 12) * (float)Math.Cos(angle - imangle);
             pt[2].Y = y - (im - 12) * (float)Math.Sin(angle - imangle);
-            g.DrawImage(Properties.Resources.pakfa_back_big_transparent, pt);
+            g.DrawImage(plane, pt);
+            plane.Dispose();
         }
 
         /// <summary>
@@ -779,8 +799,9 @@ namespace autopilot_control_panel {
             yto = y + (im + 0) * (float)Math.Sin(angle);
             g.DrawLine(whitepen, xfrom, yfrom, xto, yto);
 
-            int imsrc_w = Properties.Resources.pakfa_side_big_transparent.Width;
-            int imsrc_h = Properties.Resources.pakfa_side_big_transparent.Height;
+            Bitmap plane = Properties.Resources.pakfa_side_big_transparent;
+            int imsrc_w = plane.Width;
+            int imsrc_h = plane.Height;
             float imratio = (float)imsrc_h / (float)imsrc_w;
             float imangle = (float)Math.Atan(imratio);
             PointF[] pt = new PointF[3];
@@ -800,7 +821,8 @@ namespace autopilot_control_panel {
             pt[0].Y = y - (im - 12) * (float)Math.Sin(angle + imangle);
             pt[2].X = x + (im - 12) * (float)Math.Cos(angle - imangle);
             pt[2].Y = y - (im - 12) * (float)Math.Sin(angle - imangle);
-            g.DrawImage(Properties.Resources.pakfa_side_big_transparent, pt);
+            g.DrawImage(plane, pt);
+            plane.Dispose();
         }
 
         /// <summary>
@@ -877,8 +899,9 @@ namespace autopilot_control_panel {
             yto = y + (im + 5) * (float)Math.Sin(0);
             g.DrawLine(whitepen, xfrom, yfrom, xto, yto);
 
-            int imsrc_w = Properties.Resources.pakfa_back_big_transparent.Width;
-            int imsrc_h = Properties.Resources.pakfa_back_big_transparent.Height;
+            Bitmap plane = Properties.Resources.pakfa_back_big_transparent;
+            int imsrc_w = plane.Width;
+            int imsrc_h = plane.Height;
             float imratio = (float)imsrc_h / (float)imsrc_w;
             float imangle = (float)Math.Atan(imratio);
             PointF[] pt = new PointF[3];
@@ -889,7 +912,8 @@ namespace autopilot_control_panel {
             pt[0].Y = y - (im - 12) * (float)Math.Sin(0 + imangle);
             pt[2].X = x + (im - 12) * (float)Math.Cos(0 - imangle);
             pt[2].Y = y - (im - 12) * (float)Math.Sin(0 - imangle);
-            g.DrawImage(Properties.Resources.pakfa_back_big_transparent, pt);
+            g.DrawImage(plane, pt);
+            plane.Dispose();
 
             pt[1].X = x - im / 2 * (float)Math.Sin(0);
             pt[1].Y = y - im / 2 * (float)Math.Cos(0);
@@ -984,6 +1008,10 @@ namespace autopilot_control_panel {
                 if (curangle > hard_max_offset && curangle <= soft_max_offset) {
                     g.DrawLine(amberpen, xfrom, yfrom, xto, yto);
                 }
+                weak_whitepen.Dispose();
+                greenpen.Dispose();
+                whiteweakpen.Dispose();
+                amberpen.Dispose();
                 if (julpik2 == 15 || i == 0 || i == iangles) {
                     x = r.Width * xposition + r.X;
                     y = r.Height * 0.5f + r.Y;

@@ -74,8 +74,6 @@ namespace autopilot_control_panel
                 pevent.Graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
                 if (background_image != null)
                 {
-                    // The scale uses the assigned image's size, while the drawing uses the gradient
-                    // resource.
                     float image_x_scale = ((float)background_image.Width) / background_image_rect.Width;
                     float image_y_scale = ((float)background_image.Height) / background_image_rect.Height;
                     float source_x = (aaa.X - background_image_rect.Left) * image_x_scale;
@@ -84,7 +82,7 @@ namespace autopilot_control_panel
                     float height = this.Height * image_y_scale;
                     if (width > 0 && height > 0 && width < 10000 && height < 10000)
                     {
-                        pevent.Graphics.DrawImage(autopilot_control_panel.Properties.Resources.gradient_background_blue_dark, this.ClientRectangle, source_x, source_y,
+                        pevent.Graphics.DrawImage(background_image, this.ClientRectangle, source_x, source_y,
                             width, height, GraphicsUnit.Pixel);
                     }
                 }

@@ -5,7 +5,7 @@ using System.Drawing.Drawing2D;
 using System.ComponentModel;
 
 /// <summary>
-/// Tree view variant that keeps the default node drawing but puts the gradient slice behind it.
+/// Tree view variant that draws its visible nodes' texts over the gradient slice.
 /// </summary>
 class c_TreeView2 : TreeView
 {
@@ -85,8 +85,11 @@ class c_TreeView2 : TreeView
 
     protected override void OnPaint(PaintEventArgs e)
     {
-        // Paints the gradient first so the base node drawing goes on top of it.
+        // Paints the gradient first so the node texts go on top of it. With UserPaint set the
+        // native control draws no nodes, so the visible ones are drawn here.
         OnPaintBackground(e);
+        for (TreeNode n = TopNode; n != null; n = n.NextVisibleNode)
+            TextRenderer.DrawText(e.Graphics, n.Text, Font, n.Bounds.Location, ForeColor);
         base.OnPaint(e);
     }
 }

@@ -29,7 +29,7 @@ public class c_button : Button
         }
     }
 
-    Image background_image = null;
+    Image background_image = autopilot_control_panel.Properties.Resources.gradient_background_blue_dark;
     public c_button()
         : base()
     {
@@ -147,7 +147,20 @@ public class c_button : Button
         // top edge.
         pevent.Graphics.FillEllipse(b_wtg, -this.Width * 1.5f, -20f, this.Width * 2.5f + 40f, 30f);
 
-        
+        p_border_pen.Dispose();
+        string_format.Dispose();
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        // The glow timer would otherwise keep ticking, and keep the button, after its form is
+        // closed.
+        if (disposing)
+        {
+            p_timer.Dispose();
+            background_image.Dispose();
+        }
+        base.Dispose(disposing);
     }
     protected override void OnMouseEnter(EventArgs e)
     {

@@ -80,6 +80,8 @@ namespace autopilot_control_panel
                         }
                         Array.Resize<TreeNode>(ref p_activated_nodes, p_activated_nodes.Length - 1);
                         Array.Resize<long>(ref p_activated_nodes_timers, p_activated_nodes_timers.Length - 1);
+                        // The entry moved into slot i is counted down on this tick too.
+                        i--;
                     }
                 }
             }
@@ -95,11 +97,13 @@ namespace autopilot_control_panel
         protected override void OnBeforeCollapse(TreeViewCancelEventArgs e)
         {
             this.Invalidate();
+            base.OnBeforeCollapse(e);
         }
 
         protected override void OnBeforeExpand(TreeViewCancelEventArgs e)
         {
             this.Invalidate();
+            base.OnBeforeExpand(e);
         }
 
         protected override void OnPaintBackground(PaintEventArgs pevent)
@@ -156,7 +160,7 @@ namespace autopilot_control_panel
                 // top-level area is tiny or not yet laid out.
                 if (width > 0 && height > 0 && width < 10000 && height < 10000)
                 {
-                     pevent.Graphics.DrawImage(Properties.Resources.gradient_background_blue_dark, this.ClientRectangle, source_x, source_y,
+                     pevent.Graphics.DrawImage(background_image, this.ClientRectangle, source_x, source_y,
                         width, height, GraphicsUnit.Pixel);
                 }
             }
@@ -349,6 +353,7 @@ namespace autopilot_control_panel
         protected override void OnAfterCollapse(TreeViewEventArgs e)
         {
             this.Invalidate();
+            base.OnAfterCollapse(e);
         }
 
         /// <summary>
@@ -384,6 +389,7 @@ namespace autopilot_control_panel
             {
                 e.Node.NextNode.Collapse(false); //collapse all the non selected node branches
             }
+            base.OnAfterExpand(e);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
@@ -416,6 +422,23 @@ namespace autopilot_control_panel
                     p_activated_nodes_timers[p_activated_nodes_timers.Length - 1] = 20;
                 }
             }
+            base.OnMouseMove(e);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // The glow timer would otherwise keep ticking, and keep the tree, after its form is
+            // closed.
+            if (disposing)
+            {
+                p_timer.Dispose();
+                b_w.Dispose();
+                b_wt.Dispose();
+                b_wt2.Dispose();
+                b_b.Dispose();
+                p_wt.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace autopilot_control_panel
                 Int32 t = Int32.Parse(sl[7]);
                 // Turns an unsigned 16-bit reading into a signed angle. For example, 65530 becomes
                 // -6, and 100 stays 100.
-                gsHorzDegrees = (Single)(t < 32767 ? t : (t - 65536));
+                gsHorzDegrees = (Single)(t <= 32767 ? t : (t - 65536));
                 gsVertDegrees = (Single)Int16.Parse(sl[8]);
                 // The voltage arrives in tenths: 123 means 12.3 V.
                 gsVoltage = ((Single)Int16.Parse(sl[11])) / 10;

@@ -23,14 +23,16 @@ namespace autopilot_control_panel {
 		}
 
 		public void draw() {
-			for( int i=0; i<r.Width; i++ ) {
-				for( int j=0; j<r.Height; j++ ) {
+			for( int i=0; i<Math.Min(r.Width, b.Width); i++ ) {
+				for( int j=0; j<Math.Min(r.Height, b.Height); j++ ) {
 					// Pixels are filled only up to the bitmap's 1000x1000 size.
 					b.SetPixel( i, j, Color.FromArgb( 255, Convert.ToInt32(i%256), Convert.ToInt32(j%256), 255 ) );
 				}
 			}
-			g.DrawImage( b, 0, 0 );
-			// Scaling affects only later drawing on g and compounds on every draw call.
+			// The scale left by the previous call is taken off first, so it does not compound.
+			g.ResetTransform();
+			g.DrawImage( b, r.X, r.Y );
+			// Scaling affects only later drawing on g.
 			g.ScaleTransform( 1.5f, 1.5f, System.Drawing.Drawing2D.MatrixOrder.Append);
 		}
 

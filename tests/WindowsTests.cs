@@ -1,4 +1,5 @@
 using System;
+using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -41,8 +42,14 @@ namespace autopilot_control_panel.Tests
             monitor.Show();
             // The port menu lists /dev ports; the test's board is elsewhere, so its item is made
             // here and handed to the menu's own handler.
-            typeof(IMUMonitorForm).GetMethod("selectComPort_Click", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(monitor, new object[] { new ToolStripMenuItem(Environment.GetEnvironmentVariable("BOARDS_IMU_LINK")), EventArgs.Empty });
+            MethodInfo select = typeof(IMUMonitorForm).GetMethod("selectComPort_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+            object[] item = { new ToolStripMenuItem(Environment.GetEnvironmentVariable("BOARDS_IMU_LINK")), EventArgs.Empty };
+            select.Invoke(monitor, item);
+            // Choosing a port again closes the one chosen before.
+            FieldInfo port = typeof(IMUMonitorForm).GetField("serialPort", BindingFlags.NonPublic | BindingFlags.Instance);
+            SerialPort first = (SerialPort)port.GetValue(monitor);
+            select.Invoke(monitor, item);
+            Assert.False(first.IsOpen);
             for (int i = 0; i < 60; i++)
             {
                 Application.DoEvents();

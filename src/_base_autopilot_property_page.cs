@@ -44,6 +44,9 @@ namespace autopilot_control_panel
             setSettingsReportId = setSettingsId;
             dataReportId = dataId;
             Name = pp_name;
+            // reportData is cleared before UseDefaults, so the page starts with its defaults.
+            for (int i = 0; i < 64; i++)
+                reportData[i] = 0;
             // UseDefaults is virtual, so the subclass override runs here before the subclass
             // constructor body, and it writes into reportData through the property setters.
             UseDefaults();
@@ -53,11 +56,6 @@ namespace autopilot_control_panel
             else
                 Array.Resize<_base_autopilot_property_page>(ref instances, instances.Length + 1);
             instances[instances.Length - 1] = this;
-
-            // This clears reportData after UseDefaults has run, so the defaults that UseDefaults
-            // wrote are wiped back to zero and settingsObtained stays false.
-            for (int i = 0; i < 64; i++)
-                reportData[i] = 0;
         }
 
         [Browsable(false)]

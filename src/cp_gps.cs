@@ -128,9 +128,9 @@ namespace autopilot_control_panel
 
         public float GetLat()
         {
-            // Converts minutes to radians: startlat * PI / (60 * 180). Zero and southern
-            // (negative) latitudes both return 0.
-            if (gps_report.startlat > 0)
+            // Converts minutes to radians: startlat * PI / (60 * 180). Southern latitudes are
+            // negative; a latitude of zero, not captured, returns 0.
+            if (gps_report.startlat != 0)
             {
                 return (float)(gps_report.startlat * Math.PI / 10800);
             }

@@ -17,8 +17,12 @@ namespace autopilot_control_panel {
 
         public void UpdateControls() {
             // Setting Value raises ValueChanged, which also pushes _mc to the servo; the value
-            // must lie within 750..2500 or TrackBar throws.
-            trackBar1.Value = _mc;
+            // must lie within 750..2500 or TrackBar throws. An unchanged Value raises nothing, so
+            // the handler is called directly then.
+            if (trackBar1.Value == _mc)
+                trackBar1_ValueChanged_1(trackBar1, EventArgs.Empty);
+            else
+                trackBar1.Value = _mc;
         }
 
         private void trackBar1_ValueChanged_1(object sender, EventArgs e) {

@@ -279,16 +279,23 @@ namespace autopilot_control_panel {
                 lines[lineIndex] = line;
                 lineIndex++;
             }
-            using (FileStream stream = File.Create(filename)) {
-                for (int i = 0; i < lines.Length; i++) {
-                    // GetBytes never emits a byte-order mark, so the file has none even though the
-                    // encoding is created with true.
-                    byte[] bytes = new UTF8Encoding(true).GetBytes(lines[i]);
-                    stream.Write(bytes, 0, bytes.Length);
+            // A file that cannot be created or written, for example one locked by another program,
+            // is reported; the buffer and the progress window are released either way.
+            try {
+                using (FileStream stream = File.Create(filename)) {
+                    for (int i = 0; i < lines.Length; i++) {
+                        // GetBytes never emits a byte-order mark, so the file has none even though
+                        // the encoding is created with true.
+                        byte[] bytes = new UTF8Encoding(true).GetBytes(lines[i]);
+                        stream.Write(bytes, 0, bytes.Length);
+                    }
                 }
+            } catch (Exception e) {
+                progress.ShowMessage(e.Message, dfu_strings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            } finally {
+                Marshal.FreeHGlobal(sampleBuffer);
+                progress.Close();
             }
-            Marshal.FreeHGlobal(sampleBuffer);
-            progress.Close();
         }
     }
 }

@@ -148,6 +148,8 @@ namespace autopilot_control_panel
 			
 			if (timeline_left < 0)
 				timeline_left = 0;
+			if (timeline_left > 1.0f)
+				timeline_left = 1.0f;
 			if (timeline_right > 1.0f)
 				timeline_right = 1.0f;
 		}
@@ -400,6 +402,7 @@ namespace autopilot_control_panel
 					pp[i].Y = screen_data_simplified_y[i];
 				}
 				rg.Graphics.DrawLines(xp, pp);
+				xp.Dispose();
 			}
 			
 			if (raw_data_type == log_dataset_type.bitfield_dataset)
@@ -444,7 +447,12 @@ namespace autopilot_control_panel
 					sf.Trimming = StringTrimming.EllipsisCharacter;
 					
 					rg.Graphics.DrawString(bitfield_strings[i], bitfieldfont, tb, rt, sf);
+					tb.Dispose();
+					sf.Dispose();
 				}
+				
+				for (i=0; i<8; i++)
+					channel_pens[i].Dispose();
 				
 				if (HighQuality == true)
 					rg.Graphics.SmoothingMode = SmoothingMode.HighQuality;
@@ -532,6 +540,11 @@ namespace autopilot_control_panel
 			rg.Graphics.DrawLine(pen_frame, x_margin_left,                          y_margin_top, (float)DisplayRect.Width - x_margin_right, y_margin_top);
 			rg.Graphics.DrawLine(pen_frame, x_margin_left, (float)DisplayRect.Height - y_margin_bottom, (float)DisplayRect.Width - x_margin_right, (float)DisplayRect.Height- y_margin_bottom);
 			
+			pen_scale.Dispose();
+			pen_frame.Dispose();
+			scale_brush.Dispose();
+			scale_brush_bold.Dispose();
+			sf.Dispose();
 		}
 		
 		public void DisplayName(ref BufferedGraphics rg, Color c, int index)
@@ -563,11 +576,15 @@ namespace autopilot_control_panel
 				
 					Brush bt = new SolidBrush(bitfield_colors[i]);
 					rg.Graphics.FillRectangle(bt, name_rt2);
+					bt.Dispose();
 				}
 				
 				Brush bt2 = new SolidBrush(Color.Black); 
 				rg.Graphics.DrawString("      " + Name, scalefont, bt2, name_rt, name_sf);
+				bt2.Dispose();
 			}
+			name_brush.Dispose();
+			name_sf.Dispose();
 		}
 
 		public int GetNumPoints()

@@ -34,10 +34,19 @@ namespace autopilot_control_panel
             pf.progressBar1.Value = 0;
             pf.label1.Text = "Чтение файла";
 
-            using (System.IO.StreamReader reader = new System.IO.StreamReader(filename))
+            try
             {
-                text = reader.ReadToEnd();
-            };
+                using (System.IO.StreamReader reader = new System.IO.StreamReader(filename))
+                {
+                    text = reader.ReadToEnd();
+                };
+            }
+            catch (Exception)
+            {
+                // A file that cannot be read closes the progress window before the error goes on.
+                pf.Close();
+                throw;
+            }
 
             pf.Refresh();
 

@@ -33,10 +33,13 @@ namespace autopilot_control_panel
                 {
                     w = "0";
                 }
-                // int.Parse throws on a digit run longer than int can hold. Values above 65535
-                // lose their high bits when stored: 70000 is stored as 70000 % 256 = 112, and
-                // 70000 / 256 = 273 is cast to 17, which reads back as 4464.
+                // int.Parse throws on a digit run longer than int can hold. Two bytes hold at most
+                // 65535, so larger values are stored as 65535.
                 int v = int.Parse(w);
+                if (v > 65535)
+                {
+                    v = 65535;
+                }
                 this.reportData[1] = (byte)(v % 256);
                 this.reportData[2] = (byte)(v / 256);
             }
@@ -69,6 +72,11 @@ namespace autopilot_control_panel
                     w = "0";
                 }
                 int v = int.Parse(w);
+                // Two bytes hold at most 65535.
+                if (v > 65535)
+                {
+                    v = 65535;
+                }
                 this.reportData[3] = (byte)(v % 256);
                 this.reportData[4] = (byte)(v / 256);
             }
@@ -99,6 +107,11 @@ namespace autopilot_control_panel
                     w = "0";
                 }
                 int v = int.Parse(w);
+                // Two bytes hold at most 65535.
+                if (v > 65535)
+                {
+                    v = 65535;
+                }
                 this.reportData[5] = (byte)(v % 256);
                 this.reportData[6] = (byte)(v / 256);
             }
@@ -140,8 +153,12 @@ namespace autopilot_control_panel
                 {
                     v = 15;
                 }
-                // Stored as tenths of a volt, capped at 15 V (150). The factor 10.001 stops float
-                // error from truncating a value down: 9.0 gives 90 and not 89.
+                if (v < 0)
+                {
+                    v = 0;
+                }
+                // Stored as tenths of a volt, held within 0..15 V (0..150). The factor 10.001
+                // stops float error from truncating a value down: 9.0 gives 90 and not 89.
                 this.reportData[7] = (byte)(v * 10.001f);
             }
             get
@@ -179,6 +196,10 @@ namespace autopilot_control_panel
                 {
                     v = 15;
                 }
+                if (v < 0)
+                {
+                    v = 0;
+                }
                 this.reportData[8] = (byte)(v * 10.001f);
             }
             get
@@ -215,6 +236,10 @@ namespace autopilot_control_panel
                 {
                     v = 15;
                 }
+                if (v < 0)
+                {
+                    v = 0;
+                }
                 this.reportData[9] = (byte)(v * 10.001f);
             }
             get
@@ -244,6 +269,11 @@ namespace autopilot_control_panel
                     w = "0";
                 }
                 int v = int.Parse(w);
+                // Two bytes hold at most 65535.
+                if (v > 65535)
+                {
+                    v = 65535;
+                }
                 this.reportData[10] = (byte)(v % 256);
                 this.reportData[11] = (byte)(v / 256);
             }
@@ -274,6 +304,11 @@ namespace autopilot_control_panel
                     w = "0";
                 }
                 int v = int.Parse(w);
+                // Two bytes hold at most 65535.
+                if (v > 65535)
+                {
+                    v = 65535;
+                }
                 this.reportData[12] = (byte)(v % 256);
                 this.reportData[13] = (byte)(v / 256);
             }

@@ -476,12 +476,14 @@ namespace autopilot_control_panel
                         DrawScreen();
 
                         // The checkboxes are refreshed only when the tracked index changes, not on
-                        // every 30 ms cycle.
+                        // every 30 ms cycle. They belong to the form's thread, which refreshes
+                        // them, under the same lock, when it next handles its messages.
                         if (grabbed_parameter == -1)
                         {
                             if (hovered_parameter != newnum)
                             {
-                                UpdateControls(hovered_parameter);
+                                int shown = hovered_parameter;
+                                f.BeginInvoke((MethodInvoker)delegate { lock (f) UpdateControls(shown); });
                                 newnum = grabbed_parameter;
                             }
                         }
@@ -489,7 +491,8 @@ namespace autopilot_control_panel
                         {
                             if (hovered_parameter != newnum)
                             {
-                                UpdateControls(grabbed_parameter);
+                                int shown = grabbed_parameter;
+                                f.BeginInvoke((MethodInvoker)delegate { lock (f) UpdateControls(shown); });
                                 newnum = hovered_parameter;
                             }
 
@@ -710,7 +713,8 @@ namespace autopilot_control_panel
             Brush brlg = new SolidBrush(Color.LawnGreen);
             Brush brlb = new SolidBrush(Color.Black);
 
-            myBuffer = currentContext.Allocate(f.panel1.CreateGraphics(), f.panel1.DisplayRectangle);
+            Graphics panel_graphics = f.panel1.CreateGraphics();
+            myBuffer = currentContext.Allocate(panel_graphics, f.panel1.DisplayRectangle);
 
             myBuffer.Graphics.DrawImage(f.ActiveBackground, f.panel1.DisplayRectangle);
 
@@ -805,9 +809,14 @@ namespace autopilot_control_panel
 
 
 
-            myBuffer.Render(f.panel1.CreateGraphics());
+            myBuffer.Render(panel_graphics);
 
             myBuffer.Dispose();
+            panel_graphics.Dispose();
+            brl.Dispose();
+            brlw.Dispose();
+            brlg.Dispose();
+            brlb.Dispose();
 
             // Scans 32 by 32 cells of the 40 by 40 buffer, although only 32 by 25 are drawn.
             for (x = 0; x < 32; x++)
@@ -1014,7 +1023,7 @@ namespace autopilot_control_panel
                 return "nothing";
 
             settingsObtained = true;
-            return autopilot_control_panel._settings_pages._base_autopilot_property_page_strings.NumOfParametersNotLoaded + " :" + ((pi.Length - 1 - namenum).ToString());
+            return autopilot_control_panel._settings_pages._base_autopilot_property_page_strings.NumOfParametersNotLoaded + " :" + ((parameters.Length - namenum).ToString());
         }
 
 

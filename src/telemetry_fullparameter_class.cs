@@ -30,7 +30,7 @@ namespace autopilot_control_panel
 
         /// <summary>
         /// The defaults give column 0, row 0 and only bit 0x20 set in y_coord, so a new item is
-        /// visible. With 0x45 as its default code, the icon is a single character.
+        /// visible. With 45 as its default code, the icon is a single character.
         /// </summary>
         public telemetry_fullparameter_class()
         {

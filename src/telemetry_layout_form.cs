@@ -161,9 +161,8 @@ namespace autopilot_control_panel
 
         /// <summary>
         /// The page's check boxes write the item flags in their CheckedChanged handlers, and the
-        /// worker's UpdateControls sets the same boxes from the flags under lock(form). A click
-        /// toggling a box without that lock can meet UpdateControls half way and be undone, so
-        /// the boxes are toggled here, under the lock, instead of by themselves.
+        /// worker reads those flags while it draws under lock(form), so the boxes are toggled
+        /// here, under the lock, instead of by themselves.
         /// </summary>
         private void TakeOverCheckBoxes()
         {

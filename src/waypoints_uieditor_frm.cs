@@ -220,7 +220,8 @@ namespace autopilot_control_panel
             Pen pen_grid = new Pen(Color.FromArgb(240, 240, 240));
             Brush brush_letters_bg = new SolidBrush(Color.FromArgb(128, 128, 128));
 
-            myBuffer = myContext.Allocate(panel1.CreateGraphics(), panel1.DisplayRectangle);
+            Graphics panel_graphics = panel1.CreateGraphics();
+            myBuffer = myContext.Allocate(panel_graphics, panel1.DisplayRectangle);
 
             myBuffer.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
@@ -356,8 +357,19 @@ namespace autopilot_control_panel
             //Home
             myBuffer.Graphics.FillEllipse(brush_waypoint_center, center_x-4, center_y-4, 8, 8);
     
-            myBuffer.Render(panel1.CreateGraphics());
+            myBuffer.Render(panel_graphics);
             myBuffer.Dispose();
+            panel_graphics.Dispose();
+            fontBold.Dispose();
+            brush_grid.Dispose();
+            brush_waypoint.Dispose();
+            brush_waypoint_center.Dispose();
+            brush_current_waypoint.Dispose();
+            brush_home.Dispose();
+            pen_waypoints.Dispose();
+            pen_waypoints_center.Dispose();
+            pen_grid.Dispose();
+            brush_letters_bg.Dispose();
         }
 
         /// <summary>
@@ -559,11 +571,15 @@ namespace autopilot_control_panel
 
                     Uri uriPath = new Uri("http://maps.google.com/staticmap?center=" + lat + "," + lon + "&zoom=" + zoomlevel + "&size=400x400&maptype=" + maptype + "&sensor=false&key=YOUR_API_KEY");
                     HttpWebRequest webrequest = (HttpWebRequest)WebRequest.Create(uriPath);
-                    HttpWebResponse webresponse = (HttpWebResponse)webrequest.GetResponse();
-                    Stream stream = webresponse.GetResponseStream();
-                    Bitmap netbitmap = new Bitmap(stream);
-                    webresponse.Close();
-                    stream.Close();
+                    Bitmap netbitmap;
+                    using (HttpWebResponse webresponse = (HttpWebResponse)webrequest.GetResponse())
+                    using (Stream stream = webresponse.GetResponseStream())
+                    using (Bitmap streambitmap = new Bitmap(stream))
+                    {
+                        // A bitmap needs its stream for as long as it lives, so the map is kept
+                        // as a copy that does not, and the response is closed.
+                        netbitmap = new Bitmap(streambitmap);
+                    }
 
                     progressBar1.Value = ((i2 + 1)*8);
                     progressBar1.Refresh();

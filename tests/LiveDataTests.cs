@@ -41,6 +41,19 @@ namespace autopilot_control_panel.Tests
         }
 
         [Fact]
+        public void SouthernStartLatitudeGivesNegativeRadians()
+        {
+            cp_gps gps = Page<cp_gps>();
+            byte[] report = new byte[65];
+            report[1] = 172;
+            // startlat, in minutes: 33.525° S.
+            BitConverter.GetBytes(-2011.5f).CopyTo(report, 6);
+            gps.SetReportData(report);
+            gps.DoMath();
+            Assert.Equal(-2011.5 * Math.PI / 10800, gps.GetLat(), 5);
+        }
+
+        [Fact]
         public void CompassCalibrationReportIsTakenByTheAutopilot()
         {
             cp_magnetic compass = Page<cp_magnetic>();

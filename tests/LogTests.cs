@@ -86,4 +86,19 @@ namespace autopilot_control_panel.Tests
             Assert.DoesNotContain(File.ReadAllText(file).Split(new[] { "\r\n" }, StringSplitOptions.None), line => line.EndsWith(";123;"));
         }
     }
+
+    public class LogDatasetTests
+    {
+        [Fact]
+        public void TimeLinePastTheEndShowsTheLastSample()
+        {
+            log_dataset dataset = new log_dataset();
+            dataset.SetData(new float[] { 1, 2, 3, 4, 5 }, 5);
+            dataset.SetTimeLineSpan(1.5f, 2.0f);
+            dataset.FindMinmaxX();
+            dataset.FindMinmaxY();
+            // The range is padded on both sides of the sample it spans.
+            Assert.Equal(5f, (dataset.minmax_y.fmin + dataset.minmax_y.fmax) / 2, 3);
+        }
+    }
 }

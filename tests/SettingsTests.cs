@@ -105,6 +105,12 @@ namespace autopilot_control_panel.Tests
         private readonly pp_cruisecontrol page = new pp_cruisecontrol("pp_cruisecontrol", 38, 39, 40);
 
         [Fact]
+        public void NewPageHoldsItsDefaults()
+        {
+            Assert.Equal("30 %", page.cruisecontrol_min_throttle);
+        }
+
+        [Fact]
         public void EnumValuesAreShownAndChosenByTheirTexts()
         {
             TypeConverter converter = TypeDescriptor.GetProperties(page)["cruisecontrol_heading_type"].Converter;
